@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class Animations {
+  public string state;
+  public string clip;
+  public bool loop;
+}

@@ -1,0 +1,12 @@
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenject;
+
+public class CharacterDescriptionText : CharacterAttributeText
+{
+    /// <summary>
+    /// Localization key is this prefix plus the character id.
+    /// </summary>
+    protected override string attributeKeyStart() => "PrestigeCharacterDesc.";
+}

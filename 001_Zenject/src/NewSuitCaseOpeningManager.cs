@@ -1,3 +1,4 @@
+using Big;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;

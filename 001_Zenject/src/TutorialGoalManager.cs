@@ -1,3 +1,4 @@
+using Big;
 using UnityEngine;
 using UniRx;
 using UnityEngine.UI;

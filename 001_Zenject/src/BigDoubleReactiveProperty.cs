@@ -1,0 +1,11 @@
+using System;
+using Big;
+using UniRx;
+
+[Serializable]
+public class BigDoubleReactiveProperty : ReactiveProperty<BigDouble>
+{
+    public BigDoubleReactiveProperty(BigDouble initialValue) : base(initialValue)
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Animator))]
+public class FullScreenLoadingManager : MonoBehaviour
+{
+    public void OpenAnim()
+    {
+        gameObject.SetActive(true);
+        GetComponent<Animator>().SetTrigger("Open");
+    }
+}

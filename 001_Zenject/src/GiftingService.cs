@@ -1,0 +1,35 @@
+using System;
+using UniRx;
+using UnityEngine;
+using Zenject;
+
+/// <summary>Daily Facebook gifts between friends.</summary>
+public class GiftingService
+{
+    [Inject] private FacebookService facebook;
+    [Inject] private PlayerData player;
+    [Inject] private TimeService time;
+    [Inject] private RewardService rewards;
+    [Inject(Id = "Root")] private GameObject root;
+
+    /// <summary>Logged in and no gift sent within the last day.</summary>
+    public ReactiveProperty<bool> DailyGiftingAvailable = new ReactiveProperty<bool>(false);
+
+    private readonly Subject<RewardGiven> giftRewardGiven = new Subject<RewardGiven>();
+    public IObservable<RewardGiven> GiftRewardGiven => giftRewardGiven;
+
+    [Inject]
+    private void Init()
+    {
+        facebook.IsLoggedToFacebook.CombineLatest(Observable.Interval(TimeSpan.FromSeconds(1)).StartWith(0L), (logged, _) =>
+                logged && time.NowTicks() - player.GiftsPopUpTimeStamp >= TimeSpan.TicksPerDay)
+            .Subscribe(a => DailyGiftingAvailable.Value = a).AddTo(root);
+    }
+
+    /// <summary>A gift a friend sent arrives: its reward is granted and shown.</summary>
+    public void OpenGift(Reward reward)
+    {
+        player.LifeTimeGiftsOpened++;
+        giftRewardGiven.OnNext(rewards.AddBoosterOrResourceReward(reward, IncomeType.GIFT));
+    }
+}

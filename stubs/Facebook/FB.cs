@@ -1,0 +1,34 @@
+// Stands in for the Facebook SDK for Unity: initialises at once, never logged in unless a test logs in.
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+
+    public static class FB
+    {
+        public static bool IsInitialized { get; private set; }
+        public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
+
+        public static void Init(InitDelegate onInitComplete)
+        {
+            IsInitialized = true;
+            onInitComplete();
+        }
+
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
+        }
+
+        /// <summary>Test-only: logs the given Facebook user in, as a successful login dialog would.</summary>
+        public static void TestLogIn(string userId)
+        {
+            AccessToken.CurrentAccessToken = new AccessToken { UserId = userId };
+        }
+    }
+
+    public class AccessToken
+    {
+        public static AccessToken CurrentAccessToken { get; internal set; }
+        public string UserId { get; internal set; }
+    }
+}

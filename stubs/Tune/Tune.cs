@@ -1,0 +1,48 @@
+// Stands in for the TUNE attribution SDK: keeps the identity it is given and records measured events.
+using System.Collections.Generic;
+
+namespace TuneSDK
+{
+    public struct TuneItem
+    {
+        public string name;
+        public int quantity;
+        public double unitPrice;
+        public double revenue;
+    }
+
+    public class TuneEvent
+    {
+        public readonly string name;
+        public TuneItem[] eventItems;
+        public double revenue;
+        public string currencyCode;
+        public string receipt;
+        public string advertiserRefId;
+
+        public TuneEvent(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    public static class Tune
+    {
+        public static string AdvertiserId, ConversionKey, UserId, FacebookUserId;
+        public static bool ExistingUser;
+        /// <summary>Measured events in order; a session is recorded as an event named "session".</summary>
+        public static readonly List<TuneEvent> Events = new List<TuneEvent>();
+
+        public static void Init(string advertiserId, string conversionKey)
+        {
+            AdvertiserId = advertiserId;
+            ConversionKey = conversionKey;
+        }
+
+        public static void SetExistingUser(bool isExistingUser) => ExistingUser = isExistingUser;
+        public static void SetUserId(string userId) => UserId = userId;
+        public static void SetFacebookUserId(string facebookUserId) => FacebookUserId = facebookUserId;
+        public static void MeasureSession() => Events.Add(new TuneEvent("session"));
+        public static void MeasureEvent(TuneEvent tuneEvent) => Events.Add(tuneEvent);
+    }
+}

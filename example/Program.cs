@@ -4,6 +4,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,6 +15,15 @@ static class Program
     static void Main()
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        // The game's time server on this machine, unless one answers there already; NO_TIME_SERVER=1 leaves it stopped.
+        if (Environment.GetEnvironmentVariable("NO_TIME_SERVER") == null)
+            try
+            {
+                new TimeServer();
+            }
+            catch (HttpListenerException)
+            {
+            }
         Scenes.Register();
         SceneManager.LoadScene("Initialize");
         while (SceneManager.GetActiveScene().name != "Main" && Time.time < 30)

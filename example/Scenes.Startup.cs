@@ -14,6 +14,12 @@ public static partial class Scenes
         Set(manager, "ProgressSlider", Add<Slider>(manager.gameObject, "ProgressSlider"));
     }
 
+    /// <summary>The badge shown while the game has no server time.</summary>
+    static partial void BuildStartup(GameObject root)
+    {
+        Add<EnabledWhenNoServerTime>(root, "NoServerTimeBadge");
+    }
+
     /// <summary>The Main scene's root with its context and installer; the areas' hooks add the rest.</summary>
     static MainDependencyInstaller MainRoot(GameObject root)
     {

@@ -10,7 +10,7 @@ using Zenject;
 /// </summary>
 public class LocalizationService
 {
-    public const string DefaultLanguage = "English";
+    private const string DefaultLanguage = "English";
 
     [Inject]
     private BaseData data;

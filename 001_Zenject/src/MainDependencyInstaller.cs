@@ -33,6 +33,7 @@ public class MainDependencyInstaller : AbstractDependencyInstaller
         Container.Bind<StructureSelectInfo.Factory>().AsSingle();
         Container.Bind<PlayerGoalItemFactory>().AsSingle();
         this.bindSingle<UIState>();
+        this.bindSingle<TouchDetector>();
         this.bindSingle<PlayerUpgrades>();
         this.bindSingle<BlueprintLevels>();
         this.bindSingle<GameService>();

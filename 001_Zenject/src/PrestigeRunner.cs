@@ -5,13 +5,13 @@ using UniRx;
 using Zenject;
 
 /// <summary>
-/// Prestige and characters. A character is unlocked while its level is above 0; five slots plus
+/// Prestige and characters. A character is unlocked while its level is above 0; two slots plus
 /// the bought ones hold them. Prestige needs the love earned since the last one to reach 100·3ⁿ
 /// after n prestiges; keys for love are √(love/10), and love for coins is √(coins/100).
 /// </summary>
 public class PrestigeRunner
 {
-    private const int BaseSlots = 5;
+    private const int BaseSlots = 2;
     private const long SlotGems = 100;
 
     [Inject] private PlayerData player;

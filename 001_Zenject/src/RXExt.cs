@@ -90,7 +90,7 @@ public static class RXExt
         });
     }
 
-    /// <summary>Emits when the button is pressed, then every RepeatSeconds while it stays held.</summary>
+    /// <summary>Emits once each time the button is pressed down (a hold counts once however long it lasts).</summary>
     public static IObservable<Unit> OnButtonHeldAsObservable(this Button button)
     {
         var trigger = button.GetComponent<ButtonHeldTrigger>() ?? button.gameObject.AddComponent<ButtonHeldTrigger>();
@@ -125,35 +125,12 @@ public static class RXExt
     }
 }
 
-/// <summary>Added by OnButtonHeldAsObservable: turns pointer down/up on the button into repeated emissions.</summary>
-public class ButtonHeldTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+/// <summary>Added by OnButtonHeldAsObservable: a pointer down on an interactable button emits.</summary>
+public class ButtonHeldTrigger : MonoBehaviour, IPointerDownHandler
 {
-    public const float RepeatSeconds = 0.1f;
-
     public readonly Subject<Unit> Held = new Subject<Unit>();
-    private float nextTime = -1;
 
     public void OnPointerDown(PointerEventData eventData)
-    {
-        nextTime = Time.unscaledTime + RepeatSeconds;
-        emit();
-    }
-
-    public void OnPointerUp(PointerEventData eventData)
-    {
-        nextTime = -1;
-    }
-
-    private void Update()
-    {
-        if (nextTime >= 0 && Time.unscaledTime >= nextTime)
-        {
-            nextTime += RepeatSeconds;
-            emit();
-        }
-    }
-
-    private void emit()
     {
         if (GetComponent<Button>().interactable)
             Held.OnNext(Unit.Default);

@@ -1,4 +1,4 @@
-// Stands in for the audio middleware's controller, event and action: queued events are recorded, nothing sounds.
+// Stands in for the audio middleware's controller, event and action: queued events are recorded and logged, nothing sounds.
 using System.Collections.Generic;
 
 public enum AUDIOEVENTACTION
@@ -37,5 +37,6 @@ public class AudioController
     public void QueueEvent(AudioEvent evt)
     {
         Events.Add(evt);
+        UnityEngine.Debug.Log("Audio: " + evt);
     }
 }

@@ -4,7 +4,7 @@ using System;
 public class MobileNativeMessage
 {
     /// <summary>The dialog on screen, or null; creating a dialog opens it.</summary>
-    public static MobileNativeMessage Current { get; private set; }
+    public static MobileNativeMessage Current { get; internal set; }
 
     public readonly string Title, Message, Button;
     public event Action OnComplete;

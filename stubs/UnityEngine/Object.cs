@@ -66,7 +66,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(Type t) =>
-            t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+            t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)
             || (t.IsArray ? Serialized(t.GetElementType())
                 : t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) && Serialized(t.GetGenericArguments()[0])
                 : t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly == typeof(Object).Assembly);
@@ -81,6 +81,9 @@ namespace UnityEngine
                     return v;
                 case Object o:
                     return map.TryGetValue(o, out var clone) ? clone : o;
+                case Delegate d:
+                    // A listener bound to a component of the cloned hierarchy calls the clone's component.
+                    return d.Target is Object t && map.TryGetValue(t, out var target) ? Delegate.CreateDelegate(d.GetType(), target, d.Method) : d;
                 case Array a:
                     var array = (Array)a.Clone();
                     for (int i = 0; i < a.Length; i++)

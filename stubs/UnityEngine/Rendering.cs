@@ -6,15 +6,28 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    /// <summary>The game's trigger names are its state names: SetTrigger(name) moves to state "Base Layer." + name.</summary>
+    /// <summary>
+    /// The game's trigger names are its state names: SetTrigger(name) moves to state "Base Layer." + name at the
+    /// animator's next update, as Unity's does (read in the same frame, the state is still the one before). Of
+    /// several triggers set in one frame the first decides the state; lastTrigger is the last one set.
+    /// </summary>
     public class Animator : Behaviour
     {
         public string lastTrigger { get; private set; }
+        string state, next;
+        int frame = -1;
 
-        public void SetTrigger(string name) => lastTrigger = name;
+        string State => frame == Time.frameCount ? state : next;
+
+        public void SetTrigger(string name)
+        {
+            if (frame != Time.frameCount)
+                (state, next, frame) = (State, name, Time.frameCount);
+            lastTrigger = name;
+        }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { fullPathHash = lastTrigger == null ? 0 : StringToHash("Base Layer." + lastTrigger) };
+            new AnimatorStateInfo { fullPathHash = State == null ? 0 : StringToHash("Base Layer." + State) };
 
         public static int StringToHash(string name) => name.Aggregate(17, (h, c) => h * 31 + c);
     }

@@ -75,6 +75,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             OpenedURLs.Clear();
+            MobileNativeMessage.Current = null;
             absoluteURL = "";
             deepLinkActivated = null;
         }

@@ -13,7 +13,7 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase<TAction> where TAction : Delegate
     {
-        protected readonly List<TAction> calls = new List<TAction>();
+        [SerializeField] protected List<TAction> calls = new List<TAction>();
 
         public void AddListener(TAction call) => calls.Add(call);
         public void RemoveListener(TAction call) => calls.Remove(call);
@@ -93,11 +93,12 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
+        [Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        [field: SerializeField] public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
         public void OnPointerClick(PointerEventData eventData)
         {

@@ -146,6 +146,11 @@ public class HudTests
         Assert.Equal(gems + 5, player.Gems.Value);
         Engine.Run(1.1f);
         Assert.StartsWith("Earn 100.00 coins", Text(G + "/GoalText"));
+        Click("StructureIntro/ContinueButton");
+        Engine.Run(2.2f);
+        Assert.Equal("Buy a power level", Text(G + "/GoalText"));
+        Assert.Equal("0.00/1.00", Text(G + "/ProgressText"));
+        Assert.Equal(1, player.UnopenedSuitcases.Value);
         R<CarnivalRunner>().CarnivalEventOn.Value = true;
         Assert.False(Shown(G));
     }

@@ -12,7 +12,11 @@ public class PlayerGoalItem
     public PlayerGoalItem(PlayerGoalData data, IObservable<BigDouble> progress)
     {
         GoalData = data;
-        Progress = progress.Select(p => BigDouble.Min(p, data.Requirement.Amount));
+        // Ends with the goal, so a finished goal stops feeding the progress of the ones after it.
+        Progress = Observable.Create<BigDouble>(o => progress.Subscribe(p => {
+            o.OnNext(BigDouble.Min(p, data.Requirement.Amount));
+            if (p >= data.Requirement.Amount) o.OnCompleted();
+        }, o.OnError, o.OnCompleted));
         Completed = progress.Where(p => p >= data.Requirement.Amount).Take(1).Select(_ => this);
     }
 }

@@ -16,6 +16,16 @@ public class SuitcaseRunner
     [Inject] private BlueprintLevels levels;
     [Inject] private NewBuildingFoundRunner foundRunner;
     [Inject] private NewsEventRunner news;
+    [Inject] private TutorialRunner tutorial;
+    [Inject] private GameService gameService;
+    [Inject(Id = "Root")] private UnityEngine.GameObject root;
+
+    /// <summary>A suitcase the tutorial finds is added to the player's unopened ones.</summary>
+    [Inject]
+    private void Init()
+    {
+        tutorial.TutorialSuitcaseFound.Subscribe(_ => gameService.AddNormalSuitcase(1)).AddTo(root);
+    }
 
     private readonly Subject<IEnumerable<RewardGiven>> openings = new Subject<IEnumerable<RewardGiven>>();
     private readonly Subject<BuildingRewardedSuitcase> upgrades = new Subject<BuildingRewardedSuitcase>();

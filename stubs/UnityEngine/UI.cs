@@ -177,9 +177,9 @@ namespace UnityEngine.UI
             get => m_Value;
             set
             {
-                m_Value = value;
-                if (captionText != null && value < options.Count)
-                    captionText.text = options[value].text;
+                m_Value = Math.Max(0, Math.Min(value, options.Count - 1));
+                if (captionText != null && m_Value < options.Count)
+                    captionText.text = options[m_Value].text;
             }
         }
     }

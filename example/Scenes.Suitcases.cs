@@ -61,6 +61,7 @@ public static partial class Scenes
         var target = Node(screen, counter);
         var slerps = target.AddComponent<SlerpManager>();
         slerps.Target = target.transform;
+        slerps.Trigger = (counter == "Love" ? "Heart" : counter.TrimEnd('s')) + "hit";
         slerps.TargetAnimator = target.AddComponent<Animator>();
         slerps.Pool = target.AddComponent<PoolManager>();
         slerps.Pool.Prefab = particle;

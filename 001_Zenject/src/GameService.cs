@@ -114,27 +114,17 @@ public class GameService
         logEvent("earn_virtual_currency", source, "Keys", amount.ToString(), parameters);
     }
 
-    public void AddNormalSuitcase(int amount)
-    {
-        Player.UnopenedSuitcases.Value += amount;
-        Player.LifetimeSuitcasesFound.Value += amount;
-    }
+    public void AddNormalSuitcase(int amount) => addSuitcases(Player.UnopenedSuitcases, amount);
 
-    public void AddSilverSuitcase(int amount)
-    {
-        Player.UnopenedSilverSuitcases.Value += amount;
-        Player.LifetimeSuitcasesFound.Value += amount;
-    }
+    public void AddSilverSuitcase(int amount) => addSuitcases(Player.UnopenedSilverSuitcases, amount);
 
-    public void AddGoldenSuitcase(int amount)
-    {
-        Player.UnopenedGoldenSuitcases.Value += amount;
-        Player.LifetimeSuitcasesFound.Value += amount;
-    }
+    public void AddGoldenSuitcase(int amount) => addSuitcases(Player.UnopenedGoldenSuitcases, amount);
 
-    public void AddDiamondSuitcase(int amount)
+    public void AddDiamondSuitcase(int amount) => addSuitcases(Player.UnopenedDiamondSuitcases, amount);
+
+    private void addSuitcases(ReactiveProperty<int> unopened, int amount)
     {
-        Player.UnopenedDiamondSuitcases.Value += amount;
+        unopened.Value += amount;
         Player.LifetimeSuitcasesFound.Value += amount;
     }
 

@@ -13,7 +13,6 @@ public class SaveLoad
 
     public static string GetPersistentDataPath()
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
         return Application.persistentDataPath;
     }
 

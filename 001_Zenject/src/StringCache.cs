@@ -6,14 +6,20 @@ using UnityEngine;
 /// <summary>
 /// Remote configs by key ("Settings", "Config/&lt;table&gt;"), kept in one file under the persistent
 /// data path that every instance shares; a key not cached reads the text resource of that path.
+/// The file is read once per path and kept in memory.
 /// </summary>
 public class StringCache
 {
+    private static readonly Dictionary<string, Dictionary<string, string>> loaded = new Dictionary<string, Dictionary<string, string>>();
+
     private static string file => SaveLoad.GetPersistentDataPath() + "/configCache.json";
 
     private static Dictionary<string, string> read()
     {
-        return File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) : new Dictionary<string, string>();
+        var path = file;
+        if (!loaded.TryGetValue(path, out var all))
+            loaded[path] = all = File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+        return all;
     }
 
     public void Cache(string key, string value)
@@ -30,6 +36,7 @@ public class StringCache
 
     public void Empty()
     {
+        loaded.Remove(file);
         File.Delete(file);
     }
 }

@@ -32,12 +32,12 @@ public class BaseDataFactory : IFactory<BaseData>
         {
             id = r[0],
             category = Building.toBuildingCategory(r[1]),
-            Rarity = (BuildingRarity)Enum.Parse(typeof(BuildingRarity), r[2]),
+            Rarity = r.asEnum(2, r.toError<BuildingRarity>()),
             economyID = r[3]
         }).ToList();
         var lots = Economies.Table("lots").Select(r => new LotState
         {
-            BlockSpot = int.Parse(r[0]),
+            BlockSpot = r.asInt(0, r.toError<int>()),
             Building = { Value = buildings.First(b => b.id == r[1]) },
             ConstructionLevel = { Value = long.Parse(r[2]) },
             ErectedTimes = { Value = long.Parse(r[2]) > 0 ? 1 : 0 }
@@ -55,13 +55,13 @@ public class BaseDataFactory : IFactory<BaseData>
             {
                 data = new CharacterData
                 {
-                    id = int.Parse(r[0]),
-                    gender = (CharacterGender)Enum.Parse(typeof(CharacterGender), r[1]),
+                    id = r.asInt(0, r.toError<int>()),
+                    gender = r.asEnum(1, r.toError<CharacterGender>()),
                     maxLevel = long.Parse(r[2]),
                     baseUpgradeCost = BigDouble.Parse(r[3]),
                     upgradeCostMultiplier = double.Parse(r[4], CultureInfo.InvariantCulture),
                     effect = r[5],
-                    effectPerLevel = Economies.Float(r[6])
+                    effectPerLevel = r.asFloat(6, r.toError<float>())
                 }
             }).ToList()
         };

@@ -19,6 +19,6 @@ public class BlueprintBuildingManager : MonoBehaviour
         Title.text = localization.Text(titleKey);
         Amount.text = "x" + suitcase.Reward.Amount();
         Level.text = levels.CurrentLevel(blueprints).StructureLevel.ToString();
-        Progress.text = blueprints + "/" + levels.NextLevel(levels.CurrentLevel(blueprints).BlueprintRequirement).BlueprintRequirement;
+        Progress.text = blueprints + "/" + levels.NextLevel(blueprints).BlueprintRequirement;
     }
 }

@@ -34,7 +34,8 @@ public class CharacterRunner
     {
         return player.CharacterStates
             .Select(cs => cs.Level.Select(l => cs.data.effect == name ? BigDouble.Pow(cs.data.effectPerLevel, l) : new BigDouble(1)))
-            .Aggregate(Observable.Return(new BigDouble(1)), (a, b) => a.CombineLatest(b, (x, y) => x * y))
+            .Prepend(Observable.Return(new BigDouble(1)))
+            .CombineLatest((x, y) => x * y)
             .ToReadOnlyReactiveProperty();
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Big;
 using Zenject;
@@ -13,31 +12,31 @@ using Zenject;
 public class Economies
 {
     /// <summary>The BlockSpot of every lot.</summary>
-    public List<int> BuildingSpots = Table("lots").Select(r => int.Parse(r[0])).ToList();
+    public List<int> BuildingSpots = Table("lots").Select(r => r.asInt(0, r.toError<int>())).ToList();
     public List<BuildingEconomy> BuildingEconomies = Table("building_economies").Select(r => new BuildingEconomy
     {
         economyID = r[0],
         structureCost = BigDouble.Parse(r[1]),
         constructionCost = BigDouble.Parse(r[2]),
-        constructionCostMultiplier = Float(r[3]),
+        constructionCostMultiplier = r.asFloat(3, r.toError<float>()),
         profit = BigDouble.Parse(r[4]),
-        cycleSeconds = Float(r[5]),
+        cycleSeconds = r.asFloat(5, r.toError<float>()),
         powerUnlockCost = BigDouble.Parse(r[6]),
         powerCost = BigDouble.Parse(r[7]),
-        powerCostMultiplier = Float(r[8]),
-        powerPerLevel = Float(r[9])
+        powerCostMultiplier = r.asFloat(8, r.toError<float>()),
+        powerPerLevel = r.asFloat(9, r.toError<float>())
     }).ToList();
     /// <summary>Power milestones by ascending level.</summary>
     public List<MilestoneLevel> PowerMilestones = Table("milestone_levels")
-        .Select(r => new MilestoneLevel { level = long.Parse(r[0]), multiplier = Float(r[1]) }).ToList();
+        .Select(r => new MilestoneLevel { level = long.Parse(r[0]), multiplier = r.asFloat(1, r.toError<float>()) }).ToList();
     /// <summary>By ascending BlueprintRequirement, the first one requiring 0.</summary>
     public List<BluePrintLevel> BluePrintLevels = Table("blueprint_levels").Select(r => new BluePrintLevel
     {
-        StructureLevel = int.Parse(r[0]),
-        BlueprintRequirement = int.Parse(r[1]),
-        ProfitMultiplier = Float(r[2]),
-        VisualLevel = int.Parse(r[3]),
-        PreviousVisual = int.Parse(r[4]),
+        StructureLevel = r.asInt(0, r.toError<int>()),
+        BlueprintRequirement = r.asInt(1, r.toError<int>()),
+        ProfitMultiplier = r.asFloat(2, r.toError<float>()),
+        VisualLevel = r.asInt(3, r.toError<int>()),
+        PreviousVisual = r.asInt(4, r.toError<int>()),
         Platinum = bool.Parse(r[5])
     }).ToList();
     /// <summary>Keys price of the n-th character unlock.</summary>
@@ -48,28 +47,28 @@ public class Economies
         GoalText = r[1],
         Requirement = new PlayerGoalRequirement
         {
-            Type = (PlayerGoalTaskType)Enum.Parse(typeof(PlayerGoalTaskType), r[2]),
+            Type = r.asEnum(2, r.toError<PlayerGoalTaskType>()),
             Amount = BigDouble.Parse(r[3])
         },
         Rewards = Rewards(r[4]).ToList(),
-        CompletedPopup = (Menu)Enum.Parse(typeof(Menu), r[5])
+        CompletedPopup = r.asEnum(5, r.toError<Menu>())
     }).ToList();
     public List<IAPItem> IAPItems = Table("iap_items").Select(r => new IAPItem
     {
         ProductID = r[0],
         Name = r[1],
-        IAPType = (IAPType)Enum.Parse(typeof(IAPType), r[2]),
+        IAPType = r.asEnum(2, r.toError<IAPType>()),
         Reward = Reward.parseReward(r[3]),
         ExtraReward = Rewards(r[4]).ToArray(),
         OnSale = bool.Parse(r[5])
     }).ToList();
     public List<IAPBundle> IAPBundles = Table("iap_bundles")
-        .Select(r => new IAPBundle { ID = r[0], LocThankYou = r[1], Hours = Float(r[2]) }).ToList();
+        .Select(r => new IAPBundle { ID = r[0], LocThankYou = r[1], Hours = r.asFloat(2, r.toError<float>()) }).ToList();
     public List<NewsEvent> NewsEvents = Table("news_events").Select(r => new NewsEvent
     {
-        NewsType = (NewsEventType)Enum.Parse(typeof(NewsEventType), r[0]),
-        BonusBuildingMultiplier = Float(r[1]),
-        Minutes = Float(r[2])
+        NewsType = r.asEnum(0, r.toError<NewsEventType>()),
+        BonusBuildingMultiplier = r.asFloat(1, r.toError<float>()),
+        Minutes = r.asFloat(2, r.toError<float>())
     }).ToList();
     /// <summary>Reward of each day of the daily calendar, day 1 first.</summary>
     public List<Reward> DailyRewards = Table("daily_rewards").Select(r => Reward.parseReward(r[1])).ToList();
@@ -91,11 +90,6 @@ public class Economies
     public static IEnumerable<string[]> Table(string name)
     {
         return TSVParser.parser.parseResource(name).Skip(1);
-    }
-
-    public static float Float(string cell)
-    {
-        return float.Parse(cell, CultureInfo.InvariantCulture);
     }
 
     private static IEnumerable<Reward> Rewards(string cell)

@@ -127,9 +127,6 @@ public class IAPTransactionState
 public class IAPBundleRunner
 {
     [Inject] private PlayerData player;
-    /// <summary>The application id the store's receipts name.</summary>
-    private const string BundleId = "com.example.idlecity";
-
     [Inject] private Economies economies;
     [Inject] private TimeService time;
     [Inject] private IAPService iaps;

@@ -107,7 +107,7 @@ public class LotEconomyRunner
     {
         if (money < first) return 0;
         var x = 1 + money * (growth - 1) / first;
-        return (long)Math.Floor((x.exponent + Math.Log10((x / BigDouble.create(1, x.exponent)).ToFloat())) / Math.Log10(growth));
+        return (long)Math.Floor((x.exponent + Math.Log10((float)x.mantissa)) / Math.Log10(growth));
     }
 
     public class Factory : Factory<LotState, LotEconomyRunner> { }

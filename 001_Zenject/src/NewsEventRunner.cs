@@ -36,8 +36,8 @@ public class NewsEventRunner
         now.Value = time.NowTicks();
         Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(_ => now.Value = time.NowTicks()).AddTo(root);
         var end = player.NewsEventEndTime;
-        ActiveNewsEvent = now.CombineLatest(end, (n, e) => n < e ? EventAt(e) : NoEvent).DistinctUntilChanged().ToReadOnlyReactiveProperty();
-        AvailableNewsEvent = now.CombineLatest(end, (n, e) => n >= e + Cooldown || e == 0 ? Offer(e) : NoEvent).DistinctUntilChanged().ToReadOnlyReactiveProperty();
+        ActiveNewsEvent = now.CombineLatest(end, (n, e) => n < e ? EventAt(e) : NoEvent).ToReadOnlyReactiveProperty();
+        AvailableNewsEvent = now.CombineLatest(end, (n, e) => n >= e + Cooldown || e == 0 ? Offer(e) : NoEvent).ToReadOnlyReactiveProperty();
         SecondsToNextEvent = now.CombineLatest(end, (n, e) => e == 0 ? 0 : (float) TimeSpan.FromTicks(Math.Max(0, e + Cooldown - n)).TotalSeconds);
         EventTimeLeft = now.CombineLatest(end, (n, e) => Math.Max(0, e - n));
         AvailableNewsEvent.Where(e => e.NewsType == NewsEventType.BonusBuilding)

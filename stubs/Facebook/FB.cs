@@ -5,14 +5,9 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
-        public static void Init(InitDelegate onInitComplete)
-        {
-            IsInitialized = true;
-            onInitComplete();
-        }
+        public static void Init(InitDelegate onInitComplete) => onInitComplete();
 
         public static void LogOut()
         {

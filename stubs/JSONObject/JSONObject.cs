@@ -50,29 +50,10 @@ public class JSONObject
     }
 
     public static JSONObject obj => new JSONObject(Type.OBJECT);
-    public static JSONObject arr => new JSONObject(Type.ARRAY);
 
     public static JSONObject Create(string val) => new JSONObject(val);
-    public static JSONObject CreateStringObject(string val) => new JSONObject(Type.STRING) { str = val };
-    public static JSONObject Create(double val) => new JSONObject(Type.NUMBER) { n = val, i = (long)val };
-    public static JSONObject Create(long val) => new JSONObject(Type.NUMBER) { n = val, i = val };
-    public static JSONObject Create(bool val) => new JSONObject(Type.BOOL) { b = val };
 
     public int Count => list.Count;
-    public float f => (float)n;
-
-    public JSONObject this[int index]
-    {
-        get => list[index];
-        set => list[index] = value;
-    }
-
-    /// <summary>The named field, or null.</summary>
-    public JSONObject this[string key]
-    {
-        get => GetField(key);
-        set => SetField(key, value);
-    }
 
     public JSONObject GetField(string key)
     {
@@ -80,23 +61,11 @@ public class JSONObject
         return k < 0 ? null : list[k];
     }
 
-    public bool HasField(string key) => keys.Contains(key);
-
-    /// <summary>Appends a field; a NULL value becomes an object first.</summary>
     public void AddField(string key, JSONObject value)
     {
-        if (type == Type.NULL)
-        {
-            type = Type.OBJECT;
-        }
         keys.Add(key);
         list.Add(value);
     }
-
-    public void AddField(string key, string value) => AddField(key, CreateStringObject(value));
-    public void AddField(string key, double value) => AddField(key, Create(value));
-    public void AddField(string key, long value) => AddField(key, Create(value));
-    public void AddField(string key, bool value) => AddField(key, Create(value));
 
     public void SetField(string key, JSONObject value)
     {
@@ -110,21 +79,6 @@ public class JSONObject
             list[k] = value;
         }
     }
-
-    /// <summary>Appends to an array; a NULL value becomes an array first.</summary>
-    public void Add(JSONObject value)
-    {
-        if (type == Type.NULL)
-        {
-            type = Type.ARRAY;
-        }
-        list.Add(value);
-    }
-
-    public void Add(string value) => Add(CreateStringObject(value));
-    public void Add(double value) => Add(Create(value));
-    public void Add(long value) => Add(Create(value));
-    public void Add(bool value) => Add(Create(value));
 
     /// <summary>Lays another object's fields over this one's: fields that are objects on both sides merge, others are replaced or added.</summary>
     public void Merge(JSONObject other)
@@ -143,17 +97,15 @@ public class JSONObject
         }
     }
 
-    public string Print(bool pretty = false)
+    public override string ToString()
     {
         using var stream = new MemoryStream();
-        using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = pretty, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+        using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
         {
             Write(writer);
         }
         return System.Text.Encoding.UTF8.GetString(stream.ToArray());
     }
-
-    public override string ToString() => Print();
 
     void Read(JsonElement e)
     {
@@ -170,7 +122,7 @@ public class JSONObject
                 type = Type.ARRAY;
                 foreach (var v in e.EnumerateArray())
                 {
-                    Add(Parsed(v));
+                    list.Add(Parsed(v));
                 }
                 break;
             case JsonValueKind.String:

@@ -6,17 +6,15 @@ using System.Threading.Tasks;
 
 public sealed class TimeServer : IDisposable
 {
-    /// <summary>Where GameSettings.TimeServiceUrl points by default.</summary>
-    public const string DefaultUrl = "http://127.0.0.1:8642/time";
-
     private readonly HttpListener listener = new HttpListener();
 
     /// <summary>Added to the machine's clock in every answer, for a server whose clock differs.</summary>
     public long OffsetTicks;
 
-    public TimeServer(string url = DefaultUrl)
+    /// <summary>Listens at url, else at GameSettings' default TimeServiceUrl.</summary>
+    public TimeServer(string url = null)
     {
-        listener.Prefixes.Add(url.TrimEnd('/') + "/");
+        listener.Prefixes.Add((url ?? new GameSettings().TimeServiceUrl).TrimEnd('/') + "/");
         listener.Start();
         Task.Run(Serve);
     }

@@ -1,4 +1,4 @@
-// Stands in for the TUNE attribution SDK: keeps the identity it is given and records measured events.
+// Stands in for the TUNE attribution SDK: records measured events.
 using System.Collections.Generic;
 
 namespace TuneSDK
@@ -28,20 +28,25 @@ namespace TuneSDK
 
     public static class Tune
     {
-        public static string AdvertiserId, ConversionKey, UserId, FacebookUserId;
-        public static bool ExistingUser;
         /// <summary>Measured events in order; a session is recorded as an event named "session".</summary>
         public static readonly List<TuneEvent> Events = new List<TuneEvent>();
 
         public static void Init(string advertiserId, string conversionKey)
         {
-            AdvertiserId = advertiserId;
-            ConversionKey = conversionKey;
         }
 
-        public static void SetExistingUser(bool isExistingUser) => ExistingUser = isExistingUser;
-        public static void SetUserId(string userId) => UserId = userId;
-        public static void SetFacebookUserId(string facebookUserId) => FacebookUserId = facebookUserId;
+        public static void SetExistingUser(bool isExistingUser)
+        {
+        }
+
+        public static void SetUserId(string userId)
+        {
+        }
+
+        public static void SetFacebookUserId(string facebookUserId)
+        {
+        }
+
         public static void MeasureSession() => Events.Add(new TuneEvent("session"));
         public static void MeasureEvent(TuneEvent tuneEvent) => Events.Add(tuneEvent);
     }

@@ -16,8 +16,6 @@ namespace UniRx
             return () => button.onClick.RemoveListener(onClick);
         });
 
-        public static IDisposable SubscribeToText(this IObservable<string> source, Text text) => source.Subscribe(x => text.text = x);
-
         public static IDisposable SubscribeToText<T>(this IObservable<T> source, Text text) => source.Subscribe(x => text.text = x?.ToString());
 
         public static IDisposable SubscribeToInteractable(this IObservable<bool> source, Selectable selectable) => source.Subscribe(x => selectable.interactable = x);

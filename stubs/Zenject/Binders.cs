@@ -102,12 +102,6 @@ namespace Zenject
             binding.Id = identifier;
             return this;
         }
-
-        public FromBinderNonGeneric To<TConcrete>() where TConcrete : TContract
-        {
-            binding.Concrete = typeof(TConcrete);
-            return new FromBinderNonGeneric(binding);
-        }
     }
 
     public class ConcreteIdBinderNonGeneric

@@ -51,16 +51,6 @@ namespace Zenject
             return (T)resolve(typeof(T), null, null);
         }
 
-        public T ResolveId<T>(object id)
-        {
-            return (T)resolve(typeof(T), id, null);
-        }
-
-        public T TryResolve<T>() where T : class
-        {
-            return (T)find(typeof(T), null)?.Get();
-        }
-
         Binding find(Type type, object id)
         {
             return bindings.FirstOrDefault(b => Equals(b.Id, id) && b.Contracts.Contains(type)) ?? parent?.find(type, id);
@@ -192,8 +182,10 @@ namespace Zenject
             {
                 container.injectOnce(behaviour);
             }
-            var children = Enumerable.Range(0, go.transform.childCount).Select(i => go.transform.GetChild(i).gameObject).ToList();
-            children.ForEach(child => container.injectTree(child, opened));
+            foreach (Transform child in go.transform)
+            {
+                container.injectTree(child.gameObject, opened);
+            }
         }
 
         /// <summary>The installers are injected from <paramref name="from"/> and bind into this container.</summary>

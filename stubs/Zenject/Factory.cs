@@ -7,16 +7,6 @@ namespace Zenject
         TValue Create();
     }
 
-    public class Factory<TValue> : IFactory<TValue>
-    {
-        [Inject] DiContainer container;
-
-        public TValue Create()
-        {
-            return container.Instantiate<TValue>();
-        }
-    }
-
     public class Factory<TParam1, TValue>
     {
         [Inject] DiContainer container;

@@ -24,11 +24,7 @@ static class Program
             catch (HttpListenerException)
             {
             }
-        Scenes.Register();
-        SceneManager.LoadScene("Initialize");
-        while (SceneManager.GetActiveScene().name != "Main" && Time.time < 30)
-            Engine.Step();
-        Engine.Step();
+        Scenes.Start();
         string line;
         while ((line = Console.ReadLine()?.Trim()) != null && line != "quit")
             try

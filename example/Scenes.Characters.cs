@@ -31,8 +31,9 @@ public static partial class Scenes
         Add<CharacterCollectionManager>(panel, "Collection").Container = Node(panel, "Cards");
         var roll = Add<RollNewCharacterManager>(panel, "RollPanel");
         roll.RollButton = AddButton(roll.gameObject, "RollButton");
-        Add<LocalizedText>(panel, "CharactersUnlocked").key = "Characters.Unlocked.Amount";
-        panel.transform.Find("CharactersUnlocked").gameObject.AddComponent<CharactersUnlockedTextUI>();
+        var unlocked = Add<LocalizedText>(panel, "CharactersUnlocked");
+        unlocked.key = "Characters.Unlocked.Amount";
+        unlocked.gameObject.AddComponent<CharactersUnlockedTextUI>();
         var offer = Add<EnableWhenCharacterSlotsAvailableUI>(panel, "SlotOffer");
         AddButton(offer.gameObject, "BuySlotButton", offer.IncreaseCapacity);
         Node(panel, "SlotsIncreased", false).AddComponent<EnableWhenCharacterSlotsIncreasedUI>();
@@ -69,8 +70,7 @@ public static partial class Scenes
         slerp.Target = keyText.transform;
         slerp.TargetAnimator = keyText.gameObject.AddComponent<Animator>();
         slerp.Pool = slerp.gameObject.AddComponent<PoolManager>();
-        slerp.Pool.Prefab = Engine.Prefab(new GameObject("Key"));
-        slerp.Pool.Prefab.AddComponent<SlerpParticle>();
+        slerp.Pool.Prefab = Particle("Key");
         Set(amount, "m_keyText", keyText);
         Set(amount, "m_keySlerp", slerp);
         Set(amount, "m_locations", new[] { Node(keys, "City0").transform, Node(keys, "City1").transform, Node(keys, "City2").transform });

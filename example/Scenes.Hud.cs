@@ -20,7 +20,6 @@ public static partial class Scenes
 {
     static partial void BuildHud(GameObject root)
     {
-        root.transform.Find("FullScreenLoading").gameObject.SetActive(false);
         // Ahead of the HUD, so the rolling texts hold their Text when the HUD first sets them.
         var currencies = Node(root, "Currencies");
         Animator Target(string name) => Add<Animator>(currencies, name);
@@ -39,8 +38,7 @@ public static partial class Scenes
         hud.CarnivalCoinParticleHitAnimator = Add<Animator>(hud.CarnivalObjects, "CarnivalCoins");
         hud.UICamera = Add<Camera>(h, "UICamera");
 
-        var particle = Engine.Prefab(new GameObject("Particle"));
-        particle.AddComponent<SlerpParticle>();
+        var particle = Particle("Particle");
         PoolManager Pool(string name)
         {
             var pool = Add<PoolManager>(h, name);
@@ -74,18 +72,18 @@ public static partial class Scenes
         var power = ClickToggle(bar, "PowerToggle", () => hud.OpenMenu("Power"), () => hud.CloseMenus("PowerToggle"));
         construct.onValueChanged.AddListener(on => power.isOn &= !on);
         power.onValueChanged.AddListener(on => construct.isOn &= !on);
-        MenuNode(hud, Menu.Construct, false);
-        MenuNode(hud, Menu.Power, false);
-        MenuNode(hud, Menu.BlockingPopUp, false);
-        hud.AdSkippedPopup = MenuNode(hud, Menu.AdSkippedPopUp);
-        hud.AdFailedPopup = MenuNode(hud, Menu.AdFailedPopUp);
-        MenuNode(hud, Menu.PrestigeNewCity);
-        MenuNode(hud, Menu.WelcomeBackPopup);
+        MenuNode(h, Menu.Construct, false);
+        MenuNode(h, Menu.Power, false);
+        MenuNode(h, Menu.BlockingPopUp, false);
+        hud.AdSkippedPopup = MenuNode(h, Menu.AdSkippedPopUp);
+        hud.AdFailedPopup = MenuNode(h, Menu.AdFailedPopUp);
+        MenuNode(h, Menu.PrestigeNewCity);
+        MenuNode(h, Menu.WelcomeBackPopup);
         // Closes before it reports the close, so the welcome back it may open stays open.
-        var notes = MenuNode(hud, Menu.NewUpdate);
+        var notes = MenuNode(h, Menu.NewUpdate);
         notes.transform.Find("CloseButton").GetComponent<Button>().onClick.AddListener(notes.AddComponent<NewUpdateManager>().OnClose);
 
-        var review = MenuNode(hud, Menu.ReviewPopup);
+        var review = MenuNode(h, Menu.ReviewPopup);
         var reviews = review.AddComponent<ReviewPopupManager>();
         reviews.ReviewMenu = review;
         reviews.ReviewText = AddText(review, "Text");
@@ -93,7 +91,7 @@ public static partial class Scenes
         AddButton(review, "NeedsImprovementButton", reviews.NeedsImprovement);
 
         AddButton(h, "SettingsButton", () => hud.OpenMenu("Settings"));
-        var settings = MenuNode(hud, Menu.Settings);
+        var settings = MenuNode(h, Menu.Settings);
         var s = settings.AddComponent<SettingsPopupManager>();
         s.PlayerIdText = AddText(settings, "PlayerId");
         s.VersionText = AddText(settings, "Version");
@@ -117,13 +115,13 @@ public static partial class Scenes
         Set(tutorial, "EntryAnimator", goal.AddComponent<Animator>());
     }
 
-    /// <summary>The HUD's object of a menu, by the menu's name, with a button that closes it when closable.</summary>
-    static GameObject MenuNode(HudManager hud, Menu menu, bool closable = true)
+    /// <summary>A menu's object under parent, by the menu's name, with a button that closes it through the HUD when closable.</summary>
+    static GameObject MenuNode(GameObject parent, Menu menu, bool closable = true)
     {
-        var go = Node(hud.gameObject, menu.ToString());
+        var go = Node(parent, menu.ToString());
         go.AddComponent<MenuView>().Menu = menu;
         if (closable)
-            AddButton(go, "CloseButton", () => hud.CloseMenus(menu + "Closed"));
+            AddButton(go, "CloseButton", () => go.transform.root.Find("HUD").GetComponent<HudManager>().CloseMenus(menu + "Closed"));
         return go;
     }
 

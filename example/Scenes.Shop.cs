@@ -31,9 +31,10 @@ public static partial class Scenes
         foreach (var (field, name) in new[] { ("nextScoopContent", "NextScoop"), ("doubleSuitcaseFromAdContent", "DoubleSuitcaseFromAd"),
             ("rareBlueprintContent", "RareBlueprints"), ("legendaryBlueprintContent", "LegendaryBlueprints"), ("gemPackContent", "GemPackDeals"),
             ("ufoContent", "UFOs"), ("mooseContent", "Moose"), ("policeContent", "Police"), ("extraXpFromSwipesEtc", "ExtraXpFromSwipesEtc"),
-            ("gemBoosterDeal", "GemBoosterDeals"), ("dailyTriple", "DailyTriple"), ("topUpDeliveries", "TopUpDeliveries"), ("bonusBuilding", "BonusBuilding") })
+            ("gemBoosterDeal", "GemBoosterDeals"), ("dailyTriple", "DailyTriple"), ("topUpDeliveries", "TopUpDeliveries") })
             Set(news, "m_" + field, Node(news.gameObject, name));
-        var bonus = root.transform.Find("NewsPanel/BonusBuilding").gameObject;
+        var bonus = Node(news.gameObject, "BonusBuilding");
+        Set(news, "m_bonusBuilding", bonus);
         Add<NewsEventBonusBuildingText>(bonus, "Description");
         Add<NewsBonusBuildingImage>(bonus, "BuildingImage");
         Add<NewsEventAvailable>(news.gameObject, "ActivateButton").gameObject.AddComponent<Button>().onClick.AddListener(news.OnActivate);
@@ -50,14 +51,6 @@ public static partial class Scenes
         calendar.suitcaseGoldenPrefab = Card("GoldenSuitcaseCard");
         calendar.addToHoursPrefab = Card("HoursCard");
         calendar.multiplierPrefab = Card("MultiplierCard");
-
-        var plusTexts = root.transform.Find("PlusTexts").GetComponent<PoolManager>();
-        if (plusTexts.Prefab == null)
-        {
-            plusTexts.Prefab = Engine.Prefab(new GameObject("PlusText"));
-            var floating = plusTexts.Prefab.AddComponent<FloatingText>();
-            Set(floating, "Text", plusTexts.Prefab.AddComponent<Text>());
-        }
     }
 
     /// <summary>A calendar card: its own day and reward, the collect animation and the "+amount" source.</summary>

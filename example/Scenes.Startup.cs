@@ -21,14 +21,15 @@ public static partial class Scenes
     }
 
     /// <summary>The Main scene's root with its context and installer; the areas' hooks add the rest.</summary>
-    static MainDependencyInstaller MainRoot(GameObject root)
+    static void MainRoot(GameObject root)
     {
         root.AddComponent<SceneContext>();
         var installer = root.AddComponent<MainDependencyInstaller>();
         installer.Loader = root.AddComponent<DefaultAudioLoader>();
         installer.PlusTexts = Add<PoolManager>(root, "PlusTexts");
+        var plusText = installer.PlusTexts.Prefab = Engine.Prefab(new GameObject("PlusText"));
+        Set(plusText.AddComponent<FloatingText>(), "Text", plusText.AddComponent<Text>());
         installer.CharacterInfoNode = Add<RectTransform>(root, "CharacterInfoNode");
-        installer.FullScreenLoading = Add<FullScreenLoadingManager>(root, "FullScreenLoading");
-        return installer;
+        installer.FullScreenLoading = Node(root, "FullScreenLoading", false).AddComponent<FullScreenLoadingManager>();
     }
 }

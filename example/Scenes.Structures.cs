@@ -20,9 +20,7 @@ public static partial class Scenes
             manager.MenuButton = select;
             manager.MaximumLove = AddText(select.gameObject, "MaxLove");
         }
-        var menu = Node(root, "StructureSelect");
-        menu.AddComponent<MenuView>().Menu = Menu.StructureSelect;
-        AddButton(menu, "CloseButton", Close("StructureSelectClosed"));
+        MenuNode(root, Menu.StructureSelect);
 
         var replace = Add<StructureSelectMenuManager>(root, "ReplaceStructures");
         replace.ReplacingCardContainer = Node(replace.gameObject, "CurrentCard");

@@ -12,9 +12,7 @@ public static partial class Scenes
         SuitcaseButton<SuitcaseManager>(buttons, "SuitcaseButton", s => s.Open);
         SuitcaseButton<SilverSuitcaseManager>(buttons, "SilverSuitcaseButton", s => s.Open);
         SuitcaseButton<DiamondSuitcaseManager>(buttons, "DiamondSuitcaseButton", s => s.Open);
-        var particle = Engine.Prefab(new GameObject("Particle"));
-        particle.AddComponent<SlerpParticle>();
-        BuildBlueprintOpening(root, particle);
+        BuildBlueprintOpening(root, Particle("Particle"));
         BuildCardOpening(root);
     }
 

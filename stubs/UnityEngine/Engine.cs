@@ -28,7 +28,7 @@ namespace UnityEngine
             SceneManager.LoadPending();
             Time.Set(Time.frameCount + 1);
             Guard(UniRx.EngineHooks.AdvanceScheduler);
-            var live = behaviours.OrderBy(Order).ToList();
+            var live = behaviours.ToList();
             foreach (var b in live)
                 if (b.onEnabled && !b.started)
                 {
@@ -94,13 +94,7 @@ namespace UnityEngine
         }
 
         /// <summary>A tap on go: pointer down, up and click, each to the handlers on go or its nearest parent that has one. False when go is inactive.</summary>
-        public static bool Click(GameObject go)
-        {
-            if (!Press(go))
-                return false;
-            Release(go);
-            return true;
-        }
+        public static bool Click(GameObject go) => Hold(go, 0);
 
         /// <summary>Press and hold: pointer down, the given game time passes, then pointer up and click.</summary>
         public static bool Hold(GameObject go, float seconds = 1)
@@ -179,8 +173,15 @@ namespace UnityEngine
         /// <summary>Awake then OnEnable for every behaviour of the scene, by [DefaultExecutionOrder] then creation.</summary>
         internal static void Awaken(Scene scene)
         {
-            foreach (var b in behaviours.Where(b => b.gameObject.scene == scene).OrderBy(Order).ToList())
+            foreach (var b in behaviours.Where(b => b.gameObject.scene == scene).ToList())
                 Sync(b);
+        }
+
+        /// <summary>Keeps behaviours sorted by [DefaultExecutionOrder], then by creation.</summary>
+        internal static void Add(MonoBehaviour b)
+        {
+            var order = Order(b);
+            behaviours.Insert(behaviours.FindLastIndex(x => Order(x) <= order) + 1, b);
         }
 
         static int Order(MonoBehaviour b)

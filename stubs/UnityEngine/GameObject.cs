@@ -42,7 +42,7 @@ namespace UnityEngine
             c.gameObject = this;
             components.Add(c);
             if (c is MonoBehaviour b)
-                Engine.behaviours.Add(b);
+                Engine.Add(b);
             return c;
         }
 
@@ -119,6 +119,7 @@ namespace UnityEngine
         }
 
         public Transform parent => parentTransform;
+        public Transform root => parent != null ? parent.root : this;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();

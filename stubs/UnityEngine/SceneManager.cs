@@ -100,14 +100,14 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
-        /// <summary>Host side: stores an asset for Load; a GameObject is made a prefab (Engine.Prefab).</summary>
-        public static void Register(string path, Object asset) => assets[path] = asset is GameObject go ? Engine.Prefab(go) : asset;
+        /// <summary>Host side: stores an asset for Load (a GameObject already made a prefab with Engine.Prefab).</summary>
+        public static void Register(string path, Object asset) => assets[path] = asset;
 
         public static Object Load(string path) => Load<Object>(path);
 
         /// <summary>
         /// The asset registered under path; else, for text, the file Resources/path.txt beside the program; else a blank
-        /// placeholder of the asked type (missing art), a prefab when a GameObject is asked for.
+        /// placeholder of the asked type (missing art), a prefab when a GameObject is asked for. A fallback is kept for later loads.
         /// </summary>
         public static T Load<T>(string path) where T : Object
         {
@@ -115,10 +115,12 @@ namespace UnityEngine
                 return found;
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
             if (typeof(T).IsAssignableFrom(typeof(TextAsset)) && File.Exists(file))
-                return (T)(Object)new TextAsset(File.ReadAllText(file));
-            if (typeof(T).IsAssignableFrom(typeof(GameObject)))
-                return (T)(Object)Engine.Prefab(new GameObject(Path.GetFileName(path)));
-            return (T)Activator.CreateInstance(typeof(T), true);
+                asset = new TextAsset(File.ReadAllText(file));
+            else if (typeof(T).IsAssignableFrom(typeof(GameObject)))
+                asset = Engine.Prefab(new GameObject(Path.GetFileName(path)));
+            else
+                asset = (Object)Activator.CreateInstance(typeof(T), true);
+            return (T)(assets[path] = asset);
         }
     }
 }

@@ -1,12 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Big;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
+using static TestGame;
 
 public class CharacterTests
 {
@@ -15,8 +14,6 @@ public class CharacterTests
     GameService game => c.Resolve<GameService>();
 
     static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
-
-    static GameObject Find(string path) => TestGame.Find("Main/" + path);
 
     /// <summary>The card of the state, the normal or the locked one.</summary>
     static GameObject Card(CharacterState state, bool locked = false) => Find("Characters/Cards").transform.Cast<Transform>()
@@ -30,13 +27,6 @@ public class CharacterTests
         Engine.Step();
         Engine.Click(Find("CharacterIntro/ContinueButton"));
         return locked.Single(s => s.Level.Value > 0);
-    }
-
-    List<string> Notes()
-    {
-        var notes = new List<string>();
-        c.Resolve<UIState>().Notifications.Subscribe(notes.Add);
-        return notes;
     }
 
     [Fact]

@@ -1,18 +1,16 @@
 using System;
-using System.Collections.Generic;
 using Big;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
+using static TestGame;
 
 public class EconomyTests
 {
     readonly DiContainer game = TestGame.Start();
     PlayerData Player => game.Resolve<PlayerData>();
     LotState Lot(int spot) => Player.CityState.Find(l => l.BlockSpot == spot);
-    static GameObject Find(string path) => TestGame.Find("Main/" + path);
-    static string Text(string path) => Find(path).GetComponent<Text>().text;
 
     /// <summary>Gives the player money and lets a frame pass for the screen to follow.</summary>
     void Pay(BigDouble money)
@@ -80,8 +78,13 @@ public class EconomyTests
         var notice = Find("Lot0/ShortageNotice");
         Assert.True(notice.activeSelf);
         Assert.Null(notice.GetComponent<Animator>().lastTrigger);
+        var runner = game.Resolve<GameService>().EconomyRunners[0];
+        Assert.Equal(2, runner.PowerRequirement.Value);
+        Lot(0).PowerLevel.Value = 1;
+        Assert.True(runner.PowerShortage.Value);
         Lot(0).PowerLevel.Value = 2;
         Assert.Equal("ShortageCleared", notice.GetComponent<Animator>().lastTrigger);
+        Assert.False(runner.PowerShortage.Value);
     }
 
     [Fact]
@@ -100,8 +103,7 @@ public class EconomyTests
     [Fact]
     public void FixButtonFixesEveryShortageForGems()
     {
-        var messages = new List<string>();
-        game.Resolve<UIState>().Notifications.Subscribe(messages.Add);
+        var messages = Notes();
         RaiseBakery();
         Assert.False(Find("InstaFix").activeSelf);
         game.Resolve<UIState>().MenuOpen.Value = Menu.Power;
@@ -129,18 +131,6 @@ public class EconomyTests
         service.BuyWithGems(1, "test", () => ran++);
         Assert.Equal(1, ran);
         Assert.Equal(0, Player.Gems.Value);
-    }
-
-    [Fact]
-    public void ShortageWhenPowerBelowRequirement()
-    {
-        var runner = game.Resolve<GameService>().EconomyRunners[0];
-        RaiseBakery();
-        Assert.Equal(2, runner.PowerRequirement.Value);
-        Lot(0).PowerLevel.Value = 1;
-        Assert.True(runner.PowerShortage.Value);
-        Lot(0).PowerLevel.Value = 2;
-        Assert.False(runner.PowerShortage.Value);
     }
 
     [Fact]

@@ -83,6 +83,8 @@ public class GameStateTests
     {
         var player = TestGame.Start().Resolve<PlayerData>();
         string Pick(string raw) => string.Join(",", player.BuildingStates.Where(Reward.parseReward(raw).isApplicable).Select(s => s.Building.id));
+        BuildingState State(string id) => player.BuildingStates.Single(s => s.Building.id == "Bsns_" + id);
+        bool Applies(string reward, string id) => Reward.parseReward(reward).isApplicable(State(id));
         Assert.Equal("Bsns_Bakery,Bsns_Kiosk,Bsns_Arcade", Pick("BlueprintCommonX2"));
         Assert.Equal("Bsns_Arcade", Pick("BlueprintCommonX2Xcategory=Fun"));
         Assert.Equal("Bsns_Pizzeria", Pick("BlueprintRareX1Xlevel>0|category=Food"));
@@ -94,6 +96,13 @@ public class GameStateTests
         Assert.Equal(2.5f, Reward.parseReward("multiplyCoinsX2.5").Amount);
         Assert.Throws<FormatException>(() => Reward.parseReward("treasureX1"));
         Assert.Throws<FormatException>(() => Reward.parseReward("addToGems"));
+        var food = "BlueprintCommonX2Xcategory=Food|level<2";
+        // A new city owns the commons and the Pizzeria.
+        Assert.Equal(new[] { true, false, false, true, true, false, true },
+            new[] { Applies("BlueprintCommonX2", "Kiosk"), Applies("BlueprintCommonX2", "Pizzeria"), Applies("FirstBlueprintCommonX2", "Kiosk"),
+                Applies("FirstBlueprintRareX1", "Cinema"), Applies(food, "Bakery"), Applies(food, "Kiosk"), Applies("BlueprintCommonX1Xbuilding=Bsns_Arcade", "Arcade") });
+        State("Bakery").Level.Value = 2;
+        Assert.False(Applies(food, "Bakery"));
     }
 
     [Fact]

@@ -6,14 +6,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
+using static TestGame;
 
 public class HudTests
 {
     static T R<T>() => SceneContext.Current.Container.Resolve<T>();
-    static GameObject Find(string path) => TestGame.Find("Main/" + path);
-    static bool Shown(string path) => Find(path).activeInHierarchy;
-    static string Text(string path) => Find(path).GetComponent<Text>().text;
-    static void Click(string path) => Assert.True(Engine.Click(Find(path)));
     static string Trigger(string path) => Find(path).GetComponent<Animator>().lastTrigger;
     static Transform Banners => Find("HUD/Notifications").transform;
     static string Banner => Banners.GetChild(0).GetChild(0).GetComponent<Text>().text;

@@ -7,6 +7,7 @@ using Spine.Unity;
 using UnityEngine;
 using Xunit;
 using Zenject;
+using static TestGame;
 
 public class MiscTests
 {
@@ -18,13 +19,11 @@ public class MiscTests
         return AudioController.Events.Select(e => e.ToString()).ToArray();
     }
 
-    static void Click(string path) => Assert.True(Engine.Click(TestGame.Find("Main/" + path)));
+    static SkeletonAnimationController Skeleton(string name) => Find(name).GetComponent<SkeletonAnimationController>();
 
-    static SkeletonAnimationController Skeleton(string name) => TestGame.Find("Main/" + name).GetComponent<SkeletonAnimationController>();
+    static string Clip(string name) => Find(name).GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.name;
 
-    static string Clip(string name) => TestGame.Find("Main/" + name).GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.name;
-
-    static UnityEngine.UI.Dropdown Language() => TestGame.Find("Main/DebugMenu/DebugPanel/LanguageDropdown").GetComponent<UnityEngine.UI.Dropdown>();
+    static UnityEngine.UI.Dropdown Language() => Find("DebugMenu/DebugPanel/LanguageDropdown").GetComponent<UnityEngine.UI.Dropdown>();
 
     [Fact]
     public void AudioFollowsTouchesMenusAndSwitches()
@@ -74,19 +73,8 @@ public class MiscTests
     [Fact]
     public void DebugMenuInDebugBuildsChangesTheGame()
     {
-        var config = Path.Combine(TestGame.NewDataDir(), "config.json");
-        File.WriteAllText(config, "{\"debug\": {\"Settings\": {\"DebugBuild\": true}}}");
-        Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", config);
-        var dir = TestGame.NewDataDir();
-        DiContainer c;
-        try
-        {
-            c = TestGame.Start(dir);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", null);
-        }
+        var dir = NewDataDir();
+        var c = TestGame.Start(dir, RemoteConfig(NewDataDir(), "{\"debug\": {\"Settings\": {\"DebugBuild\": true}}}"));
         var player = c.Resolve<PlayerData>();
         Assert.Equal("Default", Language().captionText.text);
         Click("DebugMenu/DebugButton");
@@ -110,7 +98,7 @@ public class MiscTests
         Assert.Contains("https://example.com/", Application.OpenedURLs);
 
         Language().value = 0;
-        TestGame.Find("Main/DebugMenu").GetComponent<DebugManager>().LanguageDropDownChanged();
+        Find("DebugMenu").GetComponent<DebugManager>().LanguageDropDownChanged();
         Engine.Step();
         Assert.NotSame(c, SceneContext.Current.Container);
         Assert.Equal(("English", "English"), (SceneContext.Current.Container.Resolve<PlayerData>().Language, Language().captionText.text));
@@ -127,17 +115,17 @@ public class MiscTests
     public void PostcardWritesTheScreenshotAndRestoresTheScene()
     {
         TestGame.Start();
-        Assert.False(TestGame.Find("Main/DebugMenu/DebugButton").activeSelf);
-        var postcard = TestGame.Find("Main/Postcard").GetComponent<PostcardRenderer>();
+        Assert.False(Find("DebugMenu/DebugButton").activeSelf);
+        var postcard = Find("Postcard").GetComponent<PostcardRenderer>();
         File.Delete(PostcardRenderer.Filename);
         postcard.RenderToJpeg();
         Assert.False(postcard.RenderingDone.Value);
-        Assert.False(TestGame.Find("Main/DebugMenu").activeSelf);
+        Assert.False(Find("DebugMenu").activeSelf);
         Engine.RunFrames(2);
         Assert.True(postcard.RenderingDone.Value);
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(PostcardRenderer.Filename).Take(2));
         Assert.Equal(256, PostcardRenderer.PreviewTexture.width);
-        Assert.True(TestGame.Find("Main/DebugMenu").activeSelf);
+        Assert.True(Find("DebugMenu").activeSelf);
         Assert.False(postcard.gameObject.activeSelf);
     }
 
@@ -152,10 +140,10 @@ public class MiscTests
         Engine.Step();
         Input.touches = new[] { new Touch { phase = TouchPhase.Ended, position = new Vector2(9, 9) } };
         Engine.Step();
-        Assert.Equal((3f, 4f), (TestGame.Find("Main/Sickle").transform.position.x, TestGame.Find("Main/Sickle").transform.position.y));
-        Scenes.Node(TestGame.Find("Main"), "Popup");
+        Assert.Equal((3f, 4f), (Find("Sickle").transform.position.x, Find("Sickle").transform.position.y));
+        Scenes.Node(Find(""), "Popup");
         Engine.Step();
-        Assert.Equal("DebugMenu", TestGame.Find("Main").transform.GetChild(TestGame.Find("Main").transform.childCount - 1).name);
+        Assert.Equal("DebugMenu", Find("").transform.GetChild(Find("").transform.childCount - 1).name);
         Click("CommunityButton");
         Assert.Contains("https://example.com/community", XPromoPlugin.OpenedUrls);
     }
@@ -180,7 +168,7 @@ public class MiscTests
     public void VehicleFacesItsMovementAndTiesCountAsNeitherUpNorRight()
     {
         TestGame.Start();
-        var car = TestGame.Find("Main/Car");
+        var car = Find("Car");
         Engine.Run(1);
         string Move(float x, float y)
         {

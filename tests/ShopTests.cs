@@ -8,13 +8,10 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 public class ShopTests
 {
-    static string Text(string path) => TestGame.Find(path).GetComponent<Text>().text;
-
-    static bool Shown(string path) => TestGame.Find(path).activeInHierarchy;
-
     static void Jump(Zenject.DiContainer c, TimeSpan by)
     {
         var clock = c.Resolve<ServerTimeService>();
@@ -28,7 +25,7 @@ public class ShopTests
         var c = TestGame.Start();
         var iaps = c.Resolve<IAPService>();
         var gems = c.Resolve<PlayerData>().Gems;
-        var items = TestGame.Find("Main/Shop/Content").transform;
+        var items = Find("Shop/Content").transform;
         Assert.Equal(new[] { "100 Gems $0.99", "250 Gems $1.99", "600 Gems $4.99", "1400 Gems $9.99", "4000 Gems $19.99" },
             items.Cast<Transform>().Select(i => i.Find("Title").GetComponent<Text>().text + " " + i.Find("Price").GetComponent<Text>().text));
         var progress = new List<bool>();
@@ -61,7 +58,7 @@ public class ShopTests
         var player = c.Resolve<PlayerData>();
         var completed = (Subject<IAPTransactionState>)c.Resolve<IAPService>().IAPCompleted;
         Engine.Run(31);
-        Assert.True(Shown("Main/BundleButton"));
+        Assert.True(Shown("BundleButton"));
         var (gems, golden) = (player.Gems.Value, player.UnopenedGoldenSuitcases.Value);
 
         completed.OnNext(new IAPTransactionState { Item = IAPService.Items["com.selnevan.city.iap2"], Status = "Completed" });
@@ -72,7 +69,7 @@ public class ShopTests
         Assert.Equal(gems + 750, player.Gems.Value);
         Assert.Equal(golden + 1, player.UnopenedGoldenSuitcases.Value);
         Assert.Contains("com.selnevan.city.bundle1", player.PurchasedIAPBundleIDs);
-        Assert.False(Shown("Main/BundleButton"));
+        Assert.False(Shown("BundleButton"));
     }
 
     [Fact]
@@ -83,23 +80,23 @@ public class ShopTests
         var offered = runner.AvailableNewsEvent.Value.NewsType;
         Engine.Run(2.1f);
         Assert.True(c.Resolve<AdService>().AdReady.Value);
-        Assert.True(Shown("Main/NewsPanel/" + offered));
+        Assert.True(Shown("NewsPanel/" + offered));
 
-        Engine.Click(TestGame.Find("Main/NewsPanel/ActivateButton"));
+        Engine.Click(Find("NewsPanel/ActivateButton"));
         Assert.Equal(NewsEventType.None, runner.ActiveNewsEvent.Value.NewsType);
         Engine.RunFrames(2);
         Assert.Equal(offered, runner.ActiveNewsEvent.Value.NewsType);
         Assert.Equal(1, c.Resolve<PlayerData>().AdsInLifetime);
-        Assert.True(Shown("Main/NewsPanel/" + offered));
-        Assert.False(Shown("Main/NewsPanel/ActivateButton"));
-        var left = Text("Main/Shop/GemPackDealText");
+        Assert.True(Shown("NewsPanel/" + offered));
+        Assert.False(Shown("NewsPanel/ActivateButton"));
+        var left = Text("Shop/GemPackDealText");
         Engine.Run(2);
-        Assert.NotEqual(left, Text("Main/Shop/GemPackDealText"));
+        Assert.NotEqual(left, Text("Shop/GemPackDealText"));
 
         Jump(c, TimeSpan.FromHours(3));
         offered = runner.AvailableNewsEvent.Value.NewsType;
         c.Resolve<AdService>().AdReady.Value = false;
-        Engine.Click(TestGame.Find("Main/NewsPanel/ActivateButton"));
+        Engine.Click(Find("NewsPanel/ActivateButton"));
         Assert.Equal(offered, runner.ActiveNewsEvent.Value.NewsType);
     }
 
@@ -109,8 +106,8 @@ public class ShopTests
         var c = TestGame.Start();
         var player = c.Resolve<PlayerData>();
         Engine.Run(2.5f);
-        Assert.Equal(7, TestGame.Find("Main/DailyRewards/Calendar").transform.childCount);
-        Assert.True(Shown("Main/DailyRewards/RewardAvailable"));
+        Assert.Equal(7, Find("DailyRewards/Calendar").transform.childCount);
+        Assert.True(Shown("DailyRewards/RewardAvailable"));
         var money = player.Money.Value;
         var flying = new List<RewardGiven>();
         c.Resolve<VisualRewardRunner>().RewardGiven.Subscribe(flying.Add);
@@ -118,14 +115,14 @@ public class ShopTests
         c.Resolve<UIState>().MenuOpen.Value = Menu.DailyRewards;
         Engine.Step();
 
-        var card = TestGame.Find("Main/DailyRewards/Calendar").transform.GetChild(0);
+        var card = Find("DailyRewards/Calendar").transform.GetChild(0);
         Assert.Equal("CoinsCard(Clone)", card.name);
         Assert.Equal("DailyrewardCollected", card.GetComponent<Animator>().lastTrigger);
         Assert.True(player.Money.Value >= money + money);
         Assert.Same(card, flying.Single().SlerpTransform);
-        Assert.Matches(@"^\+\d+\.\d\d$", TestGame.Find("Main/PlusTexts").transform.GetChild(0).GetComponent<Text>().text);
-        Assert.True(Shown("Main/DailyRewards/ComeBackTomorrow"));
-        Assert.False(Shown("Main/DailyRewards/RewardAvailable"));
+        Assert.Matches(@"^\+\d+\.\d\d$", Find("PlusTexts").transform.GetChild(0).GetComponent<Text>().text);
+        Assert.True(Shown("DailyRewards/ComeBackTomorrow"));
+        Assert.False(Shown("DailyRewards/RewardAvailable"));
     }
 
     [Fact]
@@ -134,26 +131,26 @@ public class ShopTests
         var c = TestGame.Start();
         var delay = c.Resolve<GameSettings>().OfferDelaySecs;
         Engine.Run(delay - 1);
-        Assert.False(Shown("Main/BundleButton"));
+        Assert.False(Shown("BundleButton"));
         Engine.Run(1.1f);
-        Assert.True(Shown("Main/BundleButton"));
-        Assert.Equal("23h 59m ", Text("Main/BundleButton/Timer"));
+        Assert.True(Shown("BundleButton"));
+        Assert.Equal("23h 59m ", Text("BundleButton/Timer"));
     }
 
     [Fact]
     public void SaleBadgesFollowSaleFlagAndGemPackDeals()
     {
         var c = TestGame.Start();
-        var items = TestGame.Find("Main/Shop/Content").transform.Cast<Transform>().ToList();
+        var items = Find("Shop/Content").transform.Cast<Transform>().ToList();
         Assert.Equal(new[] { false, false, false, true, false }, items.Select(i => i.Find("SaleBadge").gameObject.activeSelf));
-        Assert.True(Shown("Main/Shop/SaleBadge"));
+        Assert.True(Shown("Shop/SaleBadge"));
 
         // A saved event end time names the running event: second 1 of 4 is GemPackDeals.
         var now = c.Resolve<ServerTimeService>().NowTicks() / TimeSpan.TicksPerSecond;
         c.Resolve<PlayerData>().NewsEventEndTime.Value = ((now + 600) / 4 * 4 + 1) * TimeSpan.TicksPerSecond;
         Engine.Run(1.1f);
         Assert.True(items.All(i => i.Find("SaleBadge").gameObject.activeSelf));
-        Assert.True(Shown("Main/NewsPanel/GemPackDeals"));
+        Assert.True(Shown("NewsPanel/GemPackDeals"));
     }
 
     [Fact]
@@ -194,7 +191,7 @@ public class ShopTests
         var c = TestGame.Start();
         var runner = c.Resolve<NewsEventRunner>();
         c.Resolve<AdService>().AdReady.Value = false;
-        Engine.Click(TestGame.Find("Main/NewsPanel/ActivateButton"));
+        Engine.Click(Find("NewsPanel/ActivateButton"));
         var ev = runner.ActiveNewsEvent.Value;
         Jump(c, TimeSpan.FromMinutes(ev.Minutes) - TimeSpan.FromSeconds(5));
         Assert.Equal(ev, runner.ActiveNewsEvent.Value);
@@ -202,12 +199,12 @@ public class ShopTests
         Jump(c, TimeSpan.FromSeconds(6));
         Assert.Equal(NewsEventType.None, runner.ActiveNewsEvent.Value.NewsType);
         Assert.Equal(NewsEventType.None, runner.AvailableNewsEvent.Value.NewsType);
-        Assert.True(Shown("Main/NewsPanel/NextScoop"));
-        Assert.False(Shown("Main/NewsPanel/" + ev.NewsType));
-        Assert.StartsWith("59m ", Text("Main/NewsPanel/NextScoopTimer"));
+        Assert.True(Shown("NewsPanel/NextScoop"));
+        Assert.False(Shown("NewsPanel/" + ev.NewsType));
+        Assert.StartsWith("59m ", Text("NewsPanel/NextScoopTimer"));
 
         Jump(c, TimeSpan.FromHours(1));
         Assert.NotEqual(NewsEventType.None, runner.AvailableNewsEvent.Value.NewsType);
-        Assert.True(Shown("Main/NewsPanel/ActivateButton"));
+        Assert.True(Shown("NewsPanel/ActivateButton"));
     }
 }

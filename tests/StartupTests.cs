@@ -6,6 +6,7 @@ using Facebook.Unity;
 using Fabric.Crashlytics;
 using Firebase.Analytics;
 using OmniataSDK;
+using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -21,30 +22,21 @@ public class StartupTests
     static Slider bar;
 
     /// <summary>Starts the game in dir as the example does, the cached settings pointing at the given time server.</summary>
-    static DiContainer Boot(string dir, string timeUrl = Down, string remoteConfig = null)
+    static DiContainer Boot(string dir, string timeUrl = Down, string remoteConfig = null) => TestGame.Start(dir, remoteConfig, () =>
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-        Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", remoteConfig);
         new StringCache().Cache("Settings", $"{{\"TimeServiceUrl\":\"{timeUrl}\"}}");
-        Debug.Silent = true;
-        Engine.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene("Initialize");
-        bar = TestGame.Find("Initialize/InitializationManager/ProgressSlider").GetComponent<Slider>();
-        while (SceneManager.GetActiveScene().name != "Main" && Time.time < 30)
-            Engine.Step();
-        Engine.Step();
-        return SceneContext.Current.Container;
-    }
+        // The Initialize scene is gone once Main is up: its bar is taken in the first frame.
+        Observable.EveryUpdate().Take(1).Subscribe(_ => bar = TestGame.Find("InitializationManager/ProgressSlider", "Initialize").GetComponent<Slider>());
+    });
 
-    static string RemoteConfig(string dir, string messages)
+    /// <summary>The clock synced to a time server an hour behind.</summary>
+    static void AnHourBehind(ServerTimeService time)
     {
-        var file = Path.Combine(dir, "remote.json");
-        File.WriteAllText(file, messages);
-        return file;
+        Assert.InRange(time.ServerUtcOffset(), Hour - 5 * Second, Hour + 5 * Second);
+        Assert.InRange(time.NowUTC(), DateTime.UtcNow.AddMinutes(-61), DateTime.UtcNow.AddMinutes(-59));
     }
 
-    static bool NoServerTimeBadge => TestGame.Find("Main/NoServerTimeBadge").activeSelf;
+    static bool NoServerTimeBadge => TestGame.Find("NoServerTimeBadge").activeSelf;
 
     [Fact]
     public void StartUpFillsTheBarSyncsServerTimeAndLoadsMain()
@@ -60,8 +52,7 @@ public class StartupTests
             Assert.Equal(player.playerId, FirebaseAnalytics.UserId);
             Assert.NotNull(Omniata.analyzerUrl);
             var time = main.Resolve<ServerTimeService>();
-            Assert.InRange(time.ServerUtcOffset(), Hour - 5 * Second, Hour + 5 * Second);
-            Assert.InRange(time.NowUTC(), DateTime.UtcNow.AddMinutes(-61), DateTime.UtcNow.AddMinutes(-59));
+            AnHourBehind(time);
             Assert.DoesNotContain(time.ServerUtcOffset().ToString(), File.ReadAllText(dir + "/serverUtcOffset.txt"));
             Assert.False(NoServerTimeBadge);
         }
@@ -79,15 +70,14 @@ public class StartupTests
             Boot(dir, Up);
         time = Boot(dir).Resolve<ServerTimeService>();
         Assert.False(NoServerTimeBadge);
-        Assert.InRange(time.ServerUtcOffset(), Hour - 5 * Second, Hour + 5 * Second);
-        Assert.InRange(time.NowUTC(), DateTime.UtcNow.AddMinutes(-61), DateTime.UtcNow.AddMinutes(-59));
+        AnHourBehind(time);
     }
 
     [Fact]
     public void RemoteTablesReplaceTheShippedOnesSkippingBadEntriesAndSurviveAFailedFetch()
     {
         var dir = TestGame.NewDataDir();
-        var file = RemoteConfig(dir, "{\"xp\": {\"Config\": {\"player_xp\": \"level\\treward\\n0\\taddToGemsX0\\n50\\taddToGemsX7\", \"xp_sources\": 5}}}");
+        var file = TestGame.RemoteConfig(dir, "{\"xp\": {\"Config\": {\"player_xp\": \"level\\treward\\n0\\taddToGemsX0\\n50\\taddToGemsX7\", \"xp_sources\": 5}}}");
         Boot(dir, remoteConfig: file);
         Assert.Equal(new long[] { 0, 50 }, PlayerXPParser.parseLevels().Select(l => l.level));
         Assert.DoesNotContain("xp_sources", File.ReadAllText(dir + "/configCache.json"));
@@ -102,7 +92,7 @@ public class StartupTests
     public void TooOldVersionShowsTheUpdateDialogAgainAndNeverLoadsMain()
     {
         var dir = TestGame.NewDataDir();
-        Boot(dir, remoteConfig: RemoteConfig(dir, "{\"s\": {\"Settings\": {\"MinimumSupportedVersion\": \"99.0\"}}}"));
+        Boot(dir, remoteConfig: TestGame.RemoteConfig(dir, "{\"s\": {\"Settings\": {\"MinimumSupportedVersion\": \"99.0\"}}}"));
         var dialog = MobileNativeMessage.Current;
         Assert.NotNull(dialog);
         dialog.Press();

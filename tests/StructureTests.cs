@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
+using static TestGame;
 
 public class StructureTests
 {
@@ -14,8 +15,6 @@ public class StructureTests
     UIState Ui => game.Resolve<UIState>();
     LotState Lot(int spot) => Player.CityState.Find(l => l.BlockSpot == spot);
     BuildingState State(string id) => Player.BuildingStates.Find(b => b.Building.id == id);
-    static GameObject Find(string path) => TestGame.Find("Main/" + path);
-    static string Text(string path) => Find(path).GetComponent<Text>().text;
     static string[] Children(string path) => Find(path).transform.Cast<Transform>().Select(t => t.name).ToArray();
 
     void Click(string path)

@@ -8,22 +8,21 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static IncomeType;
+using static TestGame;
 using static RewardType;
 
 public class SuitcaseTests
 {
     const string S = "SuitcaseOpening/", P = S + "Building/", K = "CardOpening/", B = "Suitcases/";
 
-    static GameObject Go(string path) => TestGame.Find("Main/" + path);
-    static C Get<C>(string path) => Go(path).GetComponent<C>();
-    static string T(string path) => Get<Text>(path).text;
+    static C Get<C>(string path) => Find(path).GetComponent<C>();
     static Reward R(RewardType type, float amount) => new Reward { Type = type, Amount = amount };
 
     static List<RewardGiven> Open(DiContainer c, string kind)
     {
         List<RewardGiven> given = null;
         using (c.Resolve<SuitcaseRunner>().SuitcaseOpenings.Subscribe(g => given = g.ToList()))
-            Engine.Click(Go(B + kind + "SuitcaseButton"));
+            Engine.Click(Find(B + kind + "SuitcaseButton"));
         Engine.Step();
         return given;
     }
@@ -33,10 +32,10 @@ public class SuitcaseTests
     {
         var c = TestGame.Start();
         foreach (var b in new[] { "", "Silver", "Diamond" })
-            Assert.Equal((false, false), (Get<Button>(B + b + "SuitcaseButton").interactable, Go(B + b + "SuitcaseButton/Badge").activeSelf));
+            Assert.Equal((false, false), (Get<Button>(B + b + "SuitcaseButton").interactable, Find(B + b + "SuitcaseButton/Badge").activeSelf));
         c.Resolve<GameService>().AddNormalSuitcase(2);
         Engine.Step();
-        Assert.Equal((true, true, "2"), (Get<Button>(B + "SuitcaseButton").interactable, Go(B + "SuitcaseButton/Badge").activeSelf, T(B + "SuitcaseButton/Badge/Count")));
+        Assert.Equal((true, true, "2"), (Get<Button>(B + "SuitcaseButton").interactable, Find(B + "SuitcaseButton/Badge").activeSelf, Text(B + "SuitcaseButton/Badge/Count")));
     }
 
     [Fact]
@@ -46,18 +45,18 @@ public class SuitcaseTests
         var player = c.Resolve<PlayerData>();
         var ui = c.Resolve<UIState>();
         c.Resolve<GameService>().AddNormalSuitcase(2);
-        var touch = Go(S + "TouchController");
+        var touch = Find(S + "TouchController");
         // The tutorial's: a blueprint (for an owned common, as all are) and coins.
         var given = Open(c, "");
-        Assert.Equal((Menu.SuitcaseOpening, 1, 1, "2"), (ui.MenuOpen.Value, player.UnopenedSuitcases.Value, player.LifetimeSuitcases.Value, T(S + "ItemsLeft")));
+        Assert.Equal((Menu.SuitcaseOpening, 1, 1, "2"), (ui.MenuOpen.Value, player.UnopenedSuitcases.Value, player.LifetimeSuitcases.Value, Text(S + "ItemsLeft")));
         Engine.Hold(touch, 2);
         var b = (BuildingRewardedSuitcase)given[0];
-        Assert.Equal(c.Resolve<LocalizationService>().Text("businessName." + b.BuildingState.Building.id), T(S + "Title"));
-        Assert.Equal(("Common", "x1", "2/3", "1", "1", 2), (T(S + "Rarity"), T(P + "Amount"),
-            T(P + "Blueprints"), T(P + "Level"), T(S + "ItemsLeft"), b.BuildingState.Level.Value));
+        Assert.Equal(c.Resolve<LocalizationService>().Text("businessName." + b.BuildingState.Building.id), Text(S + "Title"));
+        Assert.Equal(("Common", "x1", "2/3", "1", "1", 2), (Text(S + "Rarity"), Text(P + "Amount"),
+            Text(P + "Blueprints"), Text(P + "Level"), Text(S + "ItemsLeft"), b.BuildingState.Level.Value));
         Engine.Hold(touch, 2);
-        Assert.False(Go(S + "Building").activeSelf);
-        Assert.Equal(("Coins", "100.00", "0", "Coinhit"), (T(S + "Title"), T(S + "CoinCard/Amount"), T(S + "ItemsLeft"), Get<Animator>(S + "Coins").lastTrigger));
+        Assert.False(Find(S + "Building").activeSelf);
+        Assert.Equal(("Coins", "100.00", "0", "Coinhit"), (Text(S + "Title"), Text(S + "CoinCard/Amount"), Text(S + "ItemsLeft"), Get<Animator>(S + "Coins").lastTrigger));
         Engine.Hold(touch, 1);
         Assert.Equal(Menu.None, ui.MenuOpen.Value);
         Assert.Equal(Animator.StringToHash("Base Layer.SuitcaseExit"), Get<Animator>("SuitcaseOpening").GetCurrentAnimatorStateInfo(0).fullPathHash);
@@ -67,10 +66,10 @@ public class SuitcaseTests
         c.Resolve<SuitcaseRunner>().BuildingUpgradeFound.Subscribe(upgrades.Add);
         given = Open(c, "");
         Engine.Hold(touch, 2);
-        Assert.Equal((true, "2", given[0]), (Go(P + "LevelUp").activeSelf, T(P + "Level"), upgrades.Single()));
+        Assert.Equal((true, "2", given[0]), (Find(P + "LevelUp").activeSelf, Text(P + "Level"), upgrades.Single()));
         Engine.Hold(touch, 2);
         Engine.Hold(touch, 2);
-        Assert.Equal(("2.00", "0", 2), (T(S + "GemCard/Amount"), T(S + "ItemsLeft"), player.Gems.Value));
+        Assert.Equal(("2.00", "0", 2), (Text(S + "GemCard/Amount"), Text(S + "ItemsLeft"), player.Gems.Value));
     }
 
     [Fact]
@@ -80,20 +79,20 @@ public class SuitcaseTests
         c.Resolve<PlayerData>().LifetimeSuitcases.Value = 1;
         c.Resolve<GameService>().AddNormalSuitcase(1);
         var given = Open(c, "");
-        var touch = Go(K + "TouchController");
+        var touch = Find(K + "TouchController");
         Engine.Hold(touch, 0.1f);
         var card = K + "Cards/CommonCard(Clone)/";
-        Assert.Equal(("x2", given[0].After + "/" + (given[0].After < 3 ? 3 : 6)), (T(card + "Amount"), T(card + "Progress")));
+        Assert.Equal(("x2", given[0].After + "/" + (given[0].After < 3 ? 3 : 6)), (Text(card + "Amount"), Text(card + "Progress")));
         Engine.Hold(touch, 0.1f);
-        Assert.Equal("+100.00", T(K + "Cards/CoinCard(Clone)/Amount"));
+        Assert.Equal("+100.00", Text(K + "Cards/CoinCard(Clone)/Amount"));
         Engine.Hold(touch, 1.3f);
-        Assert.Equal(("+2.00", given[1].After.Floor(2).ToString(2), "2.00"), (T(K + "Cards/GemCard(Clone)/Amount"), T(K + "Coins"), T(K + "Gems")));
-        Assert.Equal(("0", false, "SuitcaseExit", false), (T(K + "ItemsLeft"), touch.GetComponent<Button>().interactable,
-            Get<Animator>(K + "Suitcase").lastTrigger, Go(K + "Continue").activeSelf));
+        Assert.Equal(("+2.00", given[1].After.Floor(2).ToString(2), "2.00"), (Text(K + "Cards/GemCard(Clone)/Amount"), Text(K + "Coins"), Text(K + "Gems")));
+        Assert.Equal(("0", false, "SuitcaseExit", false), (Text(K + "ItemsLeft"), touch.GetComponent<Button>().interactable,
+            Get<Animator>(K + "Suitcase").lastTrigger, Find(K + "Continue").activeSelf));
         Engine.Run(0.3f);
-        Engine.Click(Go(K + "Continue"));
+        Engine.Click(Find(K + "Continue"));
         Engine.Step();
-        Assert.Equal((0, Menu.None), (Go(K + "Cards").transform.childCount, c.Resolve<UIState>().MenuOpen.Value));
+        Assert.Equal((0, Menu.None), (Find(K + "Cards").transform.childCount, c.Resolve<UIState>().MenuOpen.Value));
     }
 
     [Fact]
@@ -107,8 +106,8 @@ public class SuitcaseTests
         var l = (BuildingRewardedSuitcase)Open(c, "Diamond")[0];
         Assert.Equal((FirstBlueprintLegendary, 2, l.BuildingState), (l.Reward.Type, l.BuildingState.Level.Value,
             c.Resolve<NewBuildingFoundRunner>().NewBuildingFound.Value));
-        Engine.Hold(Go(K + "TouchController"), 0.1f);
-        Assert.NotNull(Go(K + "Cards/LegendaryCard(Clone)"));
+        Engine.Hold(Find(K + "TouchController"), 0.1f);
+        Assert.NotNull(Find(K + "Cards/LegendaryCard(Clone)"));
     }
 
     [Fact]
@@ -153,21 +152,6 @@ public class SuitcaseTests
     }
 
     [Fact]
-    public void IsApplicableFilters()
-    {
-        var player = TestGame.Start().Resolve<PlayerData>();
-        BuildingState State(string id) => player.BuildingStates.Single(s => s.Building.id == "Bsns_" + id);
-        bool Applies(string reward, string id) => Reward.parseReward(reward).isApplicable(State(id));
-        var food = "BlueprintCommonX2Xcategory=Food|level<2";
-        // A new city owns the commons and the Pizzeria.
-        Assert.Equal(new[] { true, false, false, true, true, false, true },
-            new[] { Applies("BlueprintCommonX2", "Kiosk"), Applies("BlueprintCommonX2", "Pizzeria"), Applies("FirstBlueprintCommonX2", "Kiosk"),
-                Applies("FirstBlueprintRareX1", "Cinema"), Applies(food, "Bakery"), Applies(food, "Kiosk"), Applies("BlueprintCommonX1Xbuilding=Bsns_Arcade", "Arcade") });
-        State("Bakery").Level.Value = 2;
-        Assert.False(Applies(food, "Bakery"));
-    }
-
-    [Fact]
     public void CountersRollUpJumpDownAndSnap()
     {
         TestGame.Start();
@@ -175,17 +159,17 @@ public class SuitcaseTests
         rolling.SetValue(100);
         rolling.SetTarget(300);
         Engine.Run(0.25f);
-        Assert.DoesNotContain(T(K + "Coins"), new[] { "100.00", "300.00" });
+        Assert.DoesNotContain(Text(K + "Coins"), new[] { "100.00", "300.00" });
         Engine.Run(0.3f);
-        Assert.Equal("300.00", T(K + "Coins"));
+        Assert.Equal("300.00", Text(K + "Coins"));
         rolling.SetTarget(50);
-        Assert.Equal("50.00", T(K + "Coins"));
+        Assert.Equal("50.00", Text(K + "Coins"));
 
         var runner = Get<CurrencyRunner>(K + "Gems");
         runner.SetRollResourceText(new RewardGiven { Reward = R(addToGems, 1), Before = 0, After = 100 });
         Engine.Run(0.1f);
-        Assert.NotEqual("100", T(K + "Gems"));
+        Assert.NotEqual("100", Text(K + "Gems"));
         runner.ForceEnd();
-        Assert.Equal("100", T(K + "Gems"));
+        Assert.Equal("100", Text(K + "Gems"));
     }
 }

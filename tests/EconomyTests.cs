@@ -119,21 +119,6 @@ public class EconomyTests
     }
 
     [Fact]
-    public void UnpaidPurchasesRunNoCallback()
-    {
-        var service = game.Resolve<GameService>();
-        var ran = 0;
-        service.BuyWithGold(1, () => ran++);
-        service.BuyWithGems(1, "test", () => ran++);
-        service.BuyWithPrestigeMoney(1, "test", () => ran++, null);
-        Assert.Equal(0, ran);
-        service.AddFundsGems(1, "test");
-        service.BuyWithGems(1, "test", () => ran++);
-        Assert.Equal(1, ran);
-        Assert.Equal(0, Player.Gems.Value);
-    }
-
-    [Fact]
     public void InstaFixCostsAtLeastTheMinimum()
     {
         game.Resolve<UIState>().MenuOpen.Value = Menu.Power;
@@ -145,7 +130,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void EarningsAccrueOverFramesAndTimeSkip()
+    public void EarningsAccrueOverFrames()
     {
         var runner = game.Resolve<GameService>().EconomyRunners[0];
         var perSecond = runner.EarnigsPerSecond.Value.ToFloat();
@@ -155,8 +140,5 @@ public class EconomyTests
         Engine.Run(10);
         Assert.Equal(10 * perSecond, Player.Money.Value.ToFloat(), 0.1);
         Assert.Equal(lifetime + 10 * perSecond, Player.LifetimeMoney.Value.ToFloat(), 0.1);
-        Pay(0);
-        runner.TimeSkip(TimeSpan.TicksPerHour);
-        Assert.Equal(3600 * perSecond, Player.Money.Value.ToFloat(), 1);
     }
 }

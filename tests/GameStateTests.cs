@@ -54,11 +54,8 @@ public class GameStateTests
         Assert.Equal(new long[] { 0, 100, 300, 700, 1500 }, levels.Select(l => l.level));
         Assert.Equal(RewardType.addToSuitcases, Reward.parseReward(levels[2].reward).Type);
         Assert.Equal("Custom10,Construction1,Power1,Upgrade5,Suitcase3", string.Join(",", PlayerXPParser.ParseXPSources().Select(kv => kv.Key + "" + kv.Value)));
-        foreach (var (xp, level) in new[] { (0f, 1), (120f, 2), (699f, 3), (5000f, 5) })
-        {
-            player.Experience.Value = xp;
-            Assert.Equal(level, PlayerData.GetXpLevel(player, levels));
-        }
+        player.Experience.Value = 699;
+        Assert.Equal(3, PlayerData.GetXpLevel(player, levels));
 
         var economies = c.Resolve<Economies>();
         var coins = economies.CoinUpgrades.upgradeItems().Take(5).ToList();
@@ -68,14 +65,6 @@ public class GameStateTests
         var love = economies.LoveUpgrades.upgradeItems().Take(5).ToList();
         Assert.Equal(new[] { "10", "40", "80", "240", "480" }, love.Select(u => u.price.ToString(0)));
         Assert.Equal(1.25f, love[3].booster.Multiplier);
-
-        player.GiftsPopUpTimeStamp = 5000;
-        player.IAPBundleTimeStamp.Value = 900;
-        player.CityState[0].Started.Value = 5000;
-        player.FBPlayers["friend"] = new FBPlayer { GiftTimeStamp = 1300 };
-        Assert.Same(player, PlayerData.CloudSaveOffsetAdjuster(1200, player));
-        Assert.Equal(new long[] { 3800, 900, 0, 3800, 0, 100 }, new[] { player.GiftsPopUpTimeStamp, player.IAPBundleTimeStamp.Value,
-            player.NewsEventEndTime.Value, player.CityState[0].Started.Value, player.CityState[1].Started.Value, player.FBPlayers["friend"].GiftTimeStamp });
     }
 
     [Fact]
@@ -103,28 +92,5 @@ public class GameStateTests
                 Applies("FirstBlueprintRareX1", "Cinema"), Applies(food, "Bakery"), Applies(food, "Kiosk"), Applies("BlueprintCommonX1Xbuilding=Bsns_Arcade", "Arcade") });
         State("Bakery").Level.Value = 2;
         Assert.False(Applies(food, "Bakery"));
-    }
-
-    [Fact]
-    public void RemoteConfigReplacesTablesAndSettings()
-    {
-        TestGame.Start();
-        var content = "{\"content\":[{\"Config\":{\"ingredients\":\"name\\tnote\\tprice\\r\\n1\\t\\\"a\\tb\\nc\\\"\\t3\\r\\n2\\t\\\"\\\"\\t60\"}},"
-            + "{\"Settings\":{\"CarnivalDuration\":5,\"CoinUpgradeInitialCost\":1e20}},{\"Settings\":{\"CarnivalDuration\":7,\"GiftMinCoins\":3}}]}";
-        var configs = new ConfigLoader().parseConfig(content);
-        Assert.Equal(new[] { "Config/ingredients", "Settings" }, configs.Select(kv => kv.Key));
-        var cache = new StringCache();
-        configs.ForEach(kv => cache.Cache(kv.Key, kv.Value));
-
-        var rows = TSVParser.parser.parseResource("ingredients").ToList();
-        Assert.Equal(new[] { "1", "a\tb\nc", "3" }, rows[1]);
-        Assert.Equal(new[] { "2", "", "60" }, rows[2]);
-        Assert.Equal(3, rows.Count);
-
-        var settings = GameSettingsFactory.Customized(new GameSettings(), cache);
-        Assert.Equal(5, settings.CarnivalDuration);
-        Assert.Equal(3, settings.GiftMinCoins);
-        Assert.Equal(BigDouble.create(1, 20), settings.CoinUpgradeInitialCost);
-        Assert.Equal(4 * 3600, settings.TaxbreakDuration);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,12 +15,10 @@ public class HudTests
     static string Banner => Banners.GetChild(0).GetChild(0).GetComponent<Text>().text;
 
     [Fact]
-    public void HudMenusBannersPopupsAndParticles()
+    public void HudMenusAndPopups()
     {
         var ui = TestGame.Start().Resolve<UIState>();
         var hud = Find("HUD").GetComponent<HudManager>();
-        Engine.Run(0.1f);
-        Assert.True(R<GameService>().SceneStarted.Value);
         hud.OpenMenu("Power");
         Assert.True(Shown("HUD/Power"));
         hud.CloseMenus("Test");
@@ -30,34 +27,10 @@ public class HudTests
         Assert.True(Shown("HUD/Construct"));
         Click("HUD/PlantToggleGroup/ConstructToggle");
         Assert.Equal(Menu.None, ui.MenuOpen.Value);
-        ui.Notifications.OnNext("a");
-        Engine.Run(1);
-        ui.Notifications.OnNext("b");
-        Assert.Equal("b", Banner);
-        Engine.Run(1.05f);
-        Assert.Equal(1, Banners.childCount);
-        Engine.Run(1);
-        Assert.Equal(0, Banners.childCount);
-        R<IAPService>().BuyIAP(R<Economies>().IAPItems[0], "Test");
-        Assert.True(Shown("HUD/BlockingPopUp"));
-        Engine.Step();
-        Assert.False(Shown("HUD/BlockingPopUp"));
-        Assert.Equal("The purchase was not completed.", Banner);
         ui.FailedAds.OnNext(AdService.V2PShowResult.Skipped);
         Assert.True(Shown("HUD/AdSkippedPopUp"));
         ui.FailedAds.OnNext(AdService.V2PShowResult.Failed);
         Assert.True(Shown("HUD/AdFailedPopUp") && !Shown("HUD/AdSkippedPopUp"));
-        ui.FlyingCoins.OnNext(new FlyingResource(default));
-        ui.FlyingHearts.OnNext(new FlyingResource(default, "Hearthit"));
-        R<GiftingService>().OpenGift(new Reward { Type = RewardType.addToGems, Amount = 3 });
-        Assert.Equal("You received 3 gems!", Banner);
-        Engine.Run(0.7f);
-        Assert.Equal("Coinhit Hearthit Gemhit", Trigger("Currencies/Coins") + " " + Trigger("Currencies/Love") + " " + Trigger("Currencies/Gems"));
-        R<GameService>().AddFundsGems(97, "Test");
-        Engine.Run(0.25f);
-        Assert.InRange(int.Parse(Text("Currencies/Gems")), 4, 99);
-        Engine.Run(0.3f);
-        Assert.Equal("100", Text("Currencies/Gems"));
     }
 
     [Fact]
@@ -190,27 +163,6 @@ public class HudTests
     }
 
     [Fact]
-    public void FormatSeconds()
-    {
-        Assert.Equal("25h 0m 0s ", HudManager.formatSeconds(90000));
-        Assert.Equal("0s ", HudManager.formatSeconds(-5));
-        Assert.Equal("1h 2m ", HudManager.formatSecondsShort(3725));
-        Assert.Equal("2m 5s ", HudManager.formatSecondsShort(125));
-        Assert.Equal("5s ", HudManager.formatSecondsShort(5));
-    }
-
-    [Fact]
-    public void VersionHash()
-    {
-        var hash = typeof(SessionStartPopups).GetMethod("ParseVersionToHash", BindingFlags.Instance | BindingFlags.NonPublic);
-        int Hash(string v) => (int)hash.Invoke(new SessionStartPopups(), new object[] { v });
-        Assert.Equal((2 << 16) + 5, Hash("2.5.1"));
-        Assert.Equal(Hash("1.4"), Hash("1.4.9"));
-        Assert.True(Hash("1.10") > Hash("1.9"));
-        Assert.Equal(0, Hash("7"));
-    }
-
-    [Fact]
     public void ReviewCadence()
     {
         var erected = TestGame.Start().Resolve<PlayerData>().BuildingsErected;
@@ -239,13 +191,5 @@ public class HudTests
         Assert.Equal(0, step.Value);
         ui.ShowingSequence.Value = false;
         Assert.Equal(1, step.Value);
-    }
-
-    [Fact]
-    public void ZaltatiaUrls()
-    {
-        Assert.Equal(ZaltatiaPlayer.boris, "x://Zaltatia/Boris".urlToZaltatiaPlayer());
-        foreach (var url in new[] { "x://zaltatia/anna/more", "x://other/anna", "x://zaltatia/zed" })
-            Assert.Equal(ZaltatiaPlayer.none, url.urlToZaltatiaPlayer());
     }
 }

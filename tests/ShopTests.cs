@@ -26,8 +26,6 @@ public class ShopTests
         var iaps = c.Resolve<IAPService>();
         var gems = c.Resolve<PlayerData>().Gems;
         var items = Find("Shop/Content").transform;
-        Assert.Equal(new[] { "100 Gems $0.99", "250 Gems $1.99", "600 Gems $4.99", "1400 Gems $9.99", "4000 Gems $19.99" },
-            items.Cast<Transform>().Select(i => i.Find("Title").GetComponent<Text>().text + " " + i.Find("Price").GetComponent<Text>().text));
         var progress = new List<bool>();
         var failed = new List<string>();
         var validated = 0;

@@ -5,7 +5,6 @@ using Common;
 using Facebook.Unity;
 using Fabric.Crashlytics;
 using Firebase.Analytics;
-using OmniataSDK;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -50,7 +49,7 @@ public class StartupTests
             var player = main.Resolve<PlayerData>();
             Assert.Equal(player.playerId, Crashlytics.UserIdentifier);
             Assert.Equal(player.playerId, FirebaseAnalytics.UserId);
-            Assert.NotNull(Omniata.analyzerUrl);
+            Assert.Equal(1, player.SessionNumber.Value);
             var time = main.Resolve<ServerTimeService>();
             AnHourBehind(time);
             Assert.DoesNotContain(time.ServerUtcOffset().ToString(), File.ReadAllText(dir + "/serverUtcOffset.txt"));

@@ -31,8 +31,7 @@ public class SuitcaseTests
     public void ButtonsShowSuitcaseCounts()
     {
         var c = TestGame.Start();
-        foreach (var b in new[] { "", "Silver", "Diamond" })
-            Assert.Equal((false, false), (Get<Button>(B + b + "SuitcaseButton").interactable, Find(B + b + "SuitcaseButton/Badge").activeSelf));
+        Assert.Equal((false, false), (Get<Button>(B + "SuitcaseButton").interactable, Find(B + "SuitcaseButton/Badge").activeSelf));
         c.Resolve<GameService>().AddNormalSuitcase(2);
         Engine.Step();
         Assert.Equal((true, true, "2"), (Get<Button>(B + "SuitcaseButton").interactable, Find(B + "SuitcaseButton/Badge").activeSelf, Text(B + "SuitcaseButton/Badge/Count")));

@@ -10,7 +10,6 @@ public abstract class BaseData
     public string playerId = Guid.NewGuid().ToString("N");
     /// <summary>Version of the save format; saves below 1 predate the config cache.</summary>
     public int dataVersion = 1;
-    public long CreatedTicks;
     /// <summary>UTC ticks of the last write by SaveLoad.Save.</summary>
     public long LastSavedTicks;
     public long TicksPlayed;
@@ -28,9 +27,9 @@ public abstract class BaseData
     public int PurchasesMade;
     public bool TuneIsOldUser;
 
+    /// <summary>PlayerData hands on its creation time; nothing keeps it.</summary>
     protected BaseData(long nowUtcTicks)
     {
-        CreatedTicks = nowUtcTicks;
     }
 }
 

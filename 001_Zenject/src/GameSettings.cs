@@ -14,8 +14,6 @@ public class GameSettings
     public int OmniataChannelConfigId = 1;
     public OmniataSettings Omniata = new OmniataSettings();
     /// <summary>Seconds.</summary>
-    public float CarnivalDuration = 60;
-    /// <summary>Seconds.</summary>
     public float TaxbreakDuration = 4 * 3600;
     public int InstaFixMinimumPrice = 5;
     public int FirstPrestigeNumberForReview = 3;

@@ -9,14 +9,13 @@ public class GiftingService
     [Inject] private FacebookService facebook;
     [Inject] private PlayerData player;
     [Inject] private TimeService time;
-    [Inject] private RewardService rewards;
     [Inject(Id = "Root")] private GameObject root;
 
     /// <summary>Logged in and no gift sent within the last day.</summary>
     public ReactiveProperty<bool> DailyGiftingAvailable = new ReactiveProperty<bool>(false);
 
-    private readonly Subject<RewardGiven> giftRewardGiven = new Subject<RewardGiven>();
-    public IObservable<RewardGiven> GiftRewardGiven => giftRewardGiven;
+    /// <summary>No friend's gift arrives here: nothing hands one on.</summary>
+    public IObservable<RewardGiven> GiftRewardGiven => Observable.Never<RewardGiven>();
 
     [Inject]
     private void Init()
@@ -24,12 +23,5 @@ public class GiftingService
         facebook.IsLoggedToFacebook.CombineLatest(Observable.Interval(TimeSpan.FromSeconds(1)).StartWith(0L), (logged, _) =>
                 logged && time.NowTicks() - player.GiftsPopUpTimeStamp >= TimeSpan.TicksPerDay)
             .Subscribe(a => DailyGiftingAvailable.Value = a).AddTo(root);
-    }
-
-    /// <summary>A gift a friend sent arrives: its reward is granted and shown.</summary>
-    public void OpenGift(Reward reward)
-    {
-        player.LifeTimeGiftsOpened++;
-        giftRewardGiven.OnNext(rewards.AddBoosterOrResourceReward(reward, IncomeType.GIFT));
     }
 }

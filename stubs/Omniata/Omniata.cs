@@ -1,4 +1,4 @@
-// Stands in for the Omniata analytics/engagement SDK: launching sets its local addresses.
+// Stands in for the Omniata analytics/engagement SDK: launching sets its addresses, which name no server.
 
 namespace OmniataSDK
 {
@@ -10,14 +10,14 @@ namespace OmniataSDK
             SILENT
         }
 
-        /// <summary>Null until appDidLaunch; then addresses on this machine (nothing serves them unless the host does).</summary>
+        /// <summary>Null until appDidLaunch; then the org's paths, with no host: nothing serves them.</summary>
         public static string engagerUrl, analyzerUrl;
         public static Omniata Instance { get; } = new Omniata();
 
         public void appDidLaunch(string apiKey, string userId, string org, LogLevel logLevel)
         {
-            engagerUrl = "http://127.0.0.1/omniata/" + org + "/channel?";
-            analyzerUrl = "http://127.0.0.1/omniata/" + org + "/event?";
+            engagerUrl = "omniata/" + org + "/channel?";
+            analyzerUrl = "omniata/" + org + "/event?";
         }
     }
 }

@@ -11,8 +11,7 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum InitializationFailureReason
@@ -30,8 +29,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public class ProductDefinition
@@ -89,7 +87,6 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreExtension
@@ -211,11 +208,6 @@ namespace UnityEngine.Purchasing
                 product.receipt = JsonSerializer.Serialize(new { Store = "StandInStore", TransactionID = product.transactionID, Payload = product.definition.id });
                 listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
             });
-        }
-
-        /// <summary>Pending purchases are not delivered again, so confirming changes nothing.</summary>
-        public void ConfirmPendingPurchase(Product product)
-        {
         }
 
         public T GetExtension<T>() where T : IStoreExtension => (T)(IStoreExtension)this;

@@ -26,9 +26,7 @@ namespace Spine
 
     public class TrackEntry
     {
-        public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
-        public bool Loop { get; internal set; }
         internal IDisposable completion;
     }
 
@@ -56,9 +54,7 @@ namespace Spine
             GetCurrent(trackIndex)?.completion?.Dispose();
             var entry = new TrackEntry
             {
-                TrackIndex = trackIndex,
-                Animation = data()?.FindAnimation(animationName) ?? new Animation(animationName, 0),
-                Loop = loop
+                Animation = data()?.FindAnimation(animationName) ?? new Animation(animationName, 0)
             };
             tracks[trackIndex] = entry;
             if (!loop)

@@ -65,9 +65,9 @@ namespace UniRx
 
     public class BooleanDisposable : IDisposable
     {
-        public bool IsDisposed { get; private set; }
-
-        public void Dispose() => IsDisposed = true;
+        public void Dispose()
+        {
+        }
     }
 
     public static class DisposableExtensions

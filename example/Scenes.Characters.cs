@@ -1,8 +1,20 @@
 // Main scene: the characters (collection with its card prefabs, roll panel, intro, slot offer, retire popup under
 // CharacterInfoNode, indicator) and the prestige panel with its key-amount popup.
 using System;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using Zenject;
+
+/// <summary>Stands in for the card prefabs' own display: a normal card shows while its character's level is above 0, a locked one while it is 0.</summary>
+public class CharacterCardView : MonoBehaviour
+{
+    public bool Locked;
+
+    [Inject]
+    void Init(ReactiveProperty<CharacterState> states) =>
+        states.Select(s => s.Level.AsObservable()).Switch().Select(level => level > 0 != Locked).SubscribeToActive(gameObject).AddTo(this);
+}
 
 public static partial class Scenes
 {
@@ -11,6 +23,7 @@ public static partial class Scenes
         Prefab("CharacterUI/CardCharacter", card =>
         {
             CharacterView(card);
+            card.AddComponent<CharacterCardView>();
             var info = card.AddComponent<CharacterInfoManager>();
             info.LevelText = card.transform.Find("Level").GetComponent<Text>();
             Add<CharacterDescriptionText>(card, "Description");
@@ -23,6 +36,7 @@ public static partial class Scenes
         Prefab("CharacterUI/CardCharacterLocked", card =>
         {
             card.AddComponent<CharacterStateInstaller>();
+            card.AddComponent<CharacterCardView>().Locked = true;
             Add<CharacterProfilePictureLockedUI>(card, "LockedPicture");
             Add<CharacterDescriptionText>(card, "Description");
         });

@@ -31,6 +31,7 @@ public static partial class Scenes
     static void BuildBlueprintOpening(GameObject root, GameObject particle)
     {
         var screen = Node(root, "SuitcaseOpening");
+        screen.AddComponent<MenuView>().Menu = Menu.SuitcaseOpening;
         var m = screen.AddComponent<SuitcaseOpeningManager>();
         m.animator = screen.AddComponent<Animator>();
         m.TouchController = AddButton(screen, "TouchController");
@@ -70,6 +71,7 @@ public static partial class Scenes
     static void BuildCardOpening(GameObject root)
     {
         var screen = Node(root, "CardOpening");
+        screen.AddComponent<MenuView>().Menu = Menu.SuitcaseOpening;
         var m = screen.AddComponent<NewSuitCaseOpeningManager>();
         Set(m, "SuitcaseAnimator", Add<Animator>(screen, "Suitcase"));
         Set(m, "TouchController", AddButton(screen, "TouchController"));

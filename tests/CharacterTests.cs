@@ -34,9 +34,6 @@ public class CharacterTests
     {
         var ada = player.CharacterStates[0];
         Assert.Equal(2 * player.CharacterStates.Count, Find("Characters/Cards").transform.childCount);
-        var card = Card(ada);
-        Assert.Equal("Mayor Ada", Text(card, "Name"));
-        Assert.Equal("0", Text(card, "Level"));
         Assert.Equal("Makes coin upgrades cheaper.", Text(Card(ada, true), "Description"));
         Assert.Equal("CharacterProfileLocked1(Clone)", Card(ada, true).transform.Find("LockedPicture").GetChild(0).name);
         Assert.Equal("0/3 characters unlocked", Text(Find("Characters"), "CharactersUnlocked"));

@@ -153,6 +153,19 @@ public class HudTests
     }
 
     [Fact]
+    public void SkippedGoalPaysNothingLater()
+    {
+        var player = TestGame.Start().Resolve<PlayerData>();
+        Engine.Run(1);
+        Find("DebugMenu").GetComponent<DebugManager>().SkipOneTutorial();
+        Engine.Run(1.1f);
+        R<GameService>().AddFundsGold(1000);
+        Click("Lot1/UnlockButton");
+        Engine.Run(1.1f);
+        Assert.Equal((0, 2), (player.Gems.Value, player.TutorialStep.Value));
+    }
+
+    [Fact]
     public void ZaltatiaLink()
     {
         var players = TestGame.Start().Resolve<PlayerData>().ZaltatiaPlayers;

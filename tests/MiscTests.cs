@@ -112,6 +112,15 @@ public class MiscTests
     }
 
     [Fact]
+    public void DebugLoveStopsAtThePrestigeThreshold()
+    {
+        var player = TestGame.Start().Resolve<PlayerData>();
+        player.Love.Value = 24;
+        Find("DebugMenu").GetComponent<DebugManager>().AddLove(1);
+        Assert.Equal(100, player.Love.Value.ToLong());
+    }
+
+    [Fact]
     public void PostcardWritesTheScreenshotAndRestoresTheScene()
     {
         TestGame.Start();

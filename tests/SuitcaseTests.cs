@@ -96,6 +96,17 @@ public class SuitcaseTests
     }
 
     [Fact]
+    public void SecondCardShowsItsOwnLevelUp()
+    {
+        var c = TestGame.Start();
+        c.Resolve<PlayerData>().UnopenedSilverSuitcases.Value = 1;
+        Open(c, "Silver");
+        Engine.Hold(Find(S + "TouchController"), 2);
+        Engine.Hold(Find(S + "TouchController"), 2);
+        Assert.Equal(("x4", "2", "5/6", true), (Text(P + "Amount"), Text(P + "Level"), Text(P + "Blueprints"), Find(P + "LevelUp").activeSelf));
+    }
+
+    [Fact]
     public void SilverAndDiamondOpenTheirOwnContents()
     {
         var c = TestGame.Start();
@@ -154,7 +165,7 @@ public class SuitcaseTests
     [Fact]
     public void CountersRollUpJumpDownAndSnap()
     {
-        TestGame.Start();
+        TestGame.Start().Resolve<UIState>().MenuOpen.Value = Menu.SuitcaseOpening;
         var rolling = Get<RollingTextManager>(K + "Coins");
         rolling.SetValue(100);
         rolling.SetTarget(300);

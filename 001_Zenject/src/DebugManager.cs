@@ -95,7 +95,7 @@ public class DebugManager : MonoBehaviour {
     var loveLimit = prestigeRunner.LoveRequiredToPrestige.Value;
     // Caps the added love at the prestige threshold only when the player is still below it, so a
     // single press cannot overshoot it.
-    if (player.Love.Value < loveLimit && add > loveLimit) {
+    if (player.Love.Value < loveLimit && player.Love.Value + add > loveLimit) {
       add = loveLimit - player.Love.Value;
     }
     game.AddFundsLove (add);

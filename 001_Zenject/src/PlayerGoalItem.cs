@@ -12,11 +12,7 @@ public class PlayerGoalItem
     public PlayerGoalItem(PlayerGoalData data, IObservable<BigDouble> progress)
     {
         GoalData = data;
-        // Ends with the goal, so a finished goal stops feeding the progress of the ones after it.
-        Progress = Observable.Create<BigDouble>(o => progress.Subscribe(p => {
-            o.OnNext(BigDouble.Min(p, data.Requirement.Amount));
-            if (p >= data.Requirement.Amount) o.OnCompleted();
-        }, o.OnError, o.OnCompleted));
+        Progress = progress.Select(p => BigDouble.Min(p, data.Requirement.Amount));
         Completed = progress.Where(p => p >= data.Requirement.Amount).Take(1).Select(_ => this);
     }
 }

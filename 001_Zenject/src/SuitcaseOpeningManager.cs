@@ -158,7 +158,7 @@ public class SuitcaseOpeningManager : MonoBehaviour
 
         // Reaching the next requirement promotes blueprintLevel, which in turn moves previousLevel
         // and nextLevel, so the slider restarts from the new bounds.
-        var levelUps = blueprintLevelSteps.Where(level => level == nextLevel.Value && !newCardFounds.Value).ToReadOnlyReactiveProperty();
+        var levelUps = blueprintLevelSteps.Where(level => level == nextLevel.Value && !newCardFounds.Value).ToSequentialReadOnlyReactiveProperty();
         levelUps.Subscribe(l => blueprintLevel.Value = this.blueprintLevels.CurrentLevel(l));
 
         // Only the first matching trigger after an indicator is shown hides it again, so it stays

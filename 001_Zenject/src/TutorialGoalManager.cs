@@ -34,10 +34,10 @@ public class TutorialGoalManager : MonoBehaviour
             .Where(item => item != null);
         
         var progress = incompleteItem
-            .SelectMany(item => item.Progress);
+            .Select(item => item.Progress).Switch();
 
         var completed = incompleteItem
-            .SelectMany(item => item.Completed);
+            .Select(item => item.Completed).Switch();
 
         // Combining with the carnival flag means a goal that becomes available during a carnival
         // only shows once the event ends.

@@ -32,7 +32,7 @@ public class TutorialRunner
         // Moving on waits until the empty-sequence popup is closed and no sequence is showing, so
         // rewards and the next popup never land on top of them.
         var tappedNext = TutorialItem
-            .SelectMany(item => item.Completed)
+            .Select(item => item.Completed).Switch()
             .SelectMany(item =>
             {
                 if (m_uiState.MenuOpen.Value != Menu.EmptySequencePopup)

@@ -1,5 +1,5 @@
 // The host: does Unity's part for the game. Loads Initialize, runs frames until Main has loaded (or 30 s of game
-// time), then turns typed lines into player input: click/hold/call/wait/show/url/quit. Paths are GameObject
+// time), then turns typed lines into player input: click/hold/call/wait/show/url/pause/resume/quit. Paths are GameObject
 // names joined by '/', from a scene root (the root's own name may be left out).
 using System;
 using System.Globalization;
@@ -35,6 +35,8 @@ static class Program
             {
                 Console.WriteLine("error: " + (e.InnerException ?? e).Message);
             }
+        // The OS pauses an app before it closes it.
+        UniRx.EngineHooks.ApplicationPause(true);
     }
 
     /// <summary>Each command but show runs at least one frame after acting.</summary>
@@ -64,6 +66,10 @@ static class Program
                 break;
             case "url":
                 Engine.LaunchUrl(words[1]);
+                break;
+            case "pause":
+            case "resume":
+                UniRx.EngineHooks.ApplicationPause(words[0] == "pause");
                 break;
             default:
                 Console.WriteLine("error: unknown command " + words[0]);

@@ -78,7 +78,7 @@ public static partial class Scenes
         hud.AdSkippedPopup = MenuNode(h, Menu.AdSkippedPopUp);
         hud.AdFailedPopup = MenuNode(h, Menu.AdFailedPopUp);
         MenuNode(h, Menu.PrestigeNewCity);
-        MenuNode(h, Menu.WelcomeBackPopup);
+        AddButton(MenuNode(h, Menu.WelcomeBackPopup), "CollectButton", () => SceneContext.Current.Container.Resolve<SessionService>().CollectAccumulatedProfit());
         // Closes before it reports the close, so the welcome back it may open stays open.
         var notes = MenuNode(h, Menu.NewUpdate);
         notes.transform.Find("CloseButton").GetComponent<Button>().onClick.AddListener(notes.AddComponent<NewUpdateManager>().OnClose);

@@ -45,6 +45,19 @@ public class GameStateTests
     }
 
     [Fact]
+    public void PausingSavesWhatThePlayerDid()
+    {
+        var dir = TestGame.NewDataDir();
+        var c = TestGame.Start(dir);
+        c.Resolve<GameService>().AddFundsGold(1000);
+        TestGame.Click("Lot1/UnlockButton");
+        var coins = c.Resolve<PlayerData>().Money.Value;
+        UniRx.EngineHooks.ApplicationPause(true);
+        var player = TestGame.Start(dir).Resolve<PlayerData>();
+        Assert.True(player.CityState[1].Active.Value && player.Money.Value >= coins);
+    }
+
+    [Fact]
     public void FirstCommitParsersReadTheShippedTables()
     {
         var c = TestGame.Start();

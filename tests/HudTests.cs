@@ -101,7 +101,7 @@ public class HudTests
         var dir = TestGame.NewDataDir();
         var player = TestGame.Start(dir).Resolve<PlayerData>();
         change(player);
-        R<SaveLoad>().Save(player, "Test");
+        EngineHooks.ApplicationPause(true);
         return TestGame.Start(dir).Resolve<PlayerData>();
     }
 
@@ -124,6 +124,29 @@ public class HudTests
         Assert.True(Shown("HUD/PrestigeNewCity"));
         Restart(p => p.CityState[0].AccumulatedProfit.Value = 5000);
         Assert.True(Shown("HUD/WelcomeBackPopup"));
+    }
+
+    [Fact]
+    public void WelcomeBackOffersAndCollectsTheProfitMadeAway()
+    {
+        var player = TestGame.Start().Resolve<PlayerData>();
+        var time = R<Common.ServerTimeService>();
+        var perSecond = R<GameService>().TotalEarningsPerSecond.Value.ToFloat();
+        void Away(int seconds)
+        {
+            EngineHooks.ApplicationPause(true);
+            time.DebugSetTime(time.NowTicks() + seconds * TimeSpan.TicksPerSecond);
+            EngineHooks.ApplicationPause(false);
+            Engine.Run(0.1f);
+        }
+        Away(660);
+        Assert.True(player.SessionNumber.Value == 2 && 660 * perSecond < 1000 && !Shown("HUD/WelcomeBackPopup"));
+        Away(7200);
+        Assert.True(Shown("HUD/WelcomeBackPopup"));
+        var coins = player.Money.Value.ToFloat();
+        Click("HUD/WelcomeBackPopup/CollectButton");
+        Assert.Equal(7860 * perSecond, player.Money.Value.ToFloat() - coins, 7860 * perSecond / 100);
+        Assert.False(Shown("HUD/WelcomeBackPopup"));
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public abstract class BaseData
     /// <summary>Version of the save format; saves below 1 predate the config cache.</summary>
     public int dataVersion = 1;
     public long CreatedTicks;
-    /// <summary>UTC ticks of the last write by SaveLoad.Save.</summary>
+    /// <summary>UTC ticks of the game's clock (TimeService) at the last write by SaveLoad.Save.</summary>
     public long LastSavedTicks;
     public long TicksPlayed;
     /// <summary>Null or empty means the default language.</summary>

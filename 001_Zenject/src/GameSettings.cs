@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Big;
@@ -33,16 +35,20 @@ public class GameSettings
 
     /// <summary>
     /// Sets every field named by a key of json to its value, on defaults itself; unknown keys are
-    /// skipped and a value of the wrong type throws.
+    /// skipped and a value of the wrong type throws before any field is set.
     /// </summary>
     public static GameSettings JSONToSettings(JSONObject json, GameSettings defaults)
     {
         var options = new JsonSerializerOptions { IncludeFields = true };
+        var values = new List<(FieldInfo field, object value)>();
         foreach (var kv in JsonNode.Parse(json.ToString()).AsObject())
         {
             var field = typeof(GameSettings).GetField(kv.Key);
-            field?.SetValue(defaults, field.FieldType == typeof(BigDouble) ? (BigDouble)(double)kv.Value : kv.Value.Deserialize(field.FieldType, options));
+            if (field != null)
+                values.Add((field, field.FieldType == typeof(BigDouble) ? (BigDouble)(double)kv.Value : kv.Value.Deserialize(field.FieldType, options)));
         }
+        foreach (var (field, value) in values)
+            field.SetValue(defaults, value);
         return defaults;
     }
 }

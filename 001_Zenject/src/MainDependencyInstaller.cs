@@ -71,7 +71,7 @@ public class MainDependencyInstaller : AbstractDependencyInstaller
         this.bindSingle<TuneService>();
         this.bindSingle<SessionStartPopups>();
         this.bindSingle<ServerTimeService>();
-        Container.Bind<PlayerData>().FromInstance((PlayerData)Container.Resolve<BaseData>());
         Container.Bind<TimeService>().FromInstance(Container.Resolve<ServerTimeService>());
+        Container.Bind<PlayerData>().FromInstance((PlayerData)Container.Resolve<BaseData>());
     }
 }

@@ -10,6 +10,7 @@ public class SaveLoad
     private const string BACKUP = "/saveGameBak.idl";
 
     [Inject] private BaseDataConverterImpl converter;
+    [Inject] private TimeService time;
 
     public static string GetPersistentDataPath()
     {
@@ -19,7 +20,7 @@ public class SaveLoad
     public void Save(BaseData data, string reason)
     {
         string path = GetPersistentDataPath();
-        data.LastSavedTicks = DateTime.UtcNow.Ticks;
+        data.LastSavedTicks = time.NowTicks();
         if (File.Exists(path + FILE))
             File.Copy(path + FILE, path + BACKUP, true);
         File.WriteAllText(path + FILE, converter.ToJSON(data));

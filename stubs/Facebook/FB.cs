@@ -1,4 +1,5 @@
-// Stands in for the Facebook SDK for Unity: initialises at once, never logged in unless a test logs in.
+// Stands in for the Facebook SDK for Unity: initialises at once, restoring the login kept on the device (the user
+// FB_USER_ID names; none: not logged in); else only a test logs in.
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
@@ -7,7 +8,13 @@ namespace Facebook.Unity
     {
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
-        public static void Init(InitDelegate onInitComplete) => onInitComplete();
+        public static void Init(InitDelegate onInitComplete)
+        {
+            var saved = System.Environment.GetEnvironmentVariable("FB_USER_ID");
+            if (!string.IsNullOrEmpty(saved))
+                AccessToken.CurrentAccessToken = new AccessToken { UserId = saved };
+            onInitComplete();
+        }
 
         public static void LogOut()
         {

@@ -1,4 +1,4 @@
-// Stands in for Firebase Analytics: keeps the user id it is given and records logged events.
+// Stands in for Firebase Analytics: keeps the user id it is given, records logged events and prints them.
 using System.Collections.Generic;
 
 namespace Firebase.Analytics
@@ -20,6 +20,7 @@ namespace Firebase.Analytics
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             Events.Add(new Event(name, parameters));
+            UnityEngine.Debug.Log("Firebase event " + name + ": " + string.Join(", ", System.Array.ConvertAll(parameters, p => p.Name + "=" + p.Value)));
         }
     }
 }

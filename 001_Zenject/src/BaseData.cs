@@ -10,7 +10,7 @@ public abstract class BaseData
     public string playerId = Guid.NewGuid().ToString("N");
     /// <summary>Version of the save format; saves below 1 predate the config cache.</summary>
     public int dataVersion = 1;
-    /// <summary>UTC ticks of the last write by SaveLoad.Save.</summary>
+    /// <summary>UTC ticks of the game's clock (TimeService) at the last write by SaveLoad.Save.</summary>
     public long LastSavedTicks;
     public long TicksPlayed;
     /// <summary>Null or empty means the default language.</summary>

@@ -6,6 +6,20 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>Stands in for the scene's animation that drives the car along the street: round a diamond, 2 s a side, heading UR, UL, DL, DR in turn.</summary>
+public class StreetPath : MonoBehaviour
+{
+    static readonly Vector3[] corners = { new Vector3(0, 0), new Vector3(1, 1), new Vector3(0, 2), new Vector3(-1, 1) };
+
+    void Update()
+    {
+        var side = (int)(Time.time / 2 % 4);
+        var f = Time.time / 2 % 1;
+        var (from, to) = (corners[side], corners[(side + 1) % 4]);
+        transform.position = new Vector3(from.x + (to.x - from.x) * f, from.y + (to.y - from.y) * f);
+    }
+}
+
 public static partial class Scenes
 {
     static partial void BuildMisc(GameObject root)
@@ -57,6 +71,7 @@ public static partial class Scenes
 
         var car = Skeleton(root, "Car", "Appear:1 UR UL DR DL", "Entry:>Appear Complete:Appear>DR UR:>UR UL:>UL DR:>DR DL:>DL");
         car.gameObject.AddComponent<VehicleRotator>().animation = car;
+        car.gameObject.AddComponent<StreetPath>();
         Skeleton(root, "Mascot", "Idle Wave:1 Cheer:2", "Entry:>Idle Tap:Idle>Wave Tap:>Cheer Complete:>Idle");
     }
 

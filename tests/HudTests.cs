@@ -248,4 +248,13 @@ public class HudTests
         foreach (var url in new[] { "x://zaltatia/anna/more", "x://other/anna", "x://zaltatia/zed" })
             Assert.Equal(ZaltatiaPlayer.none, url.urlToZaltatiaPlayer());
     }
+
+    [Fact]
+    public void GemsCounterShowsAWholeBigDoubleAsThatNumber()
+    {
+        TestGame.Start();
+        R<GameService>().AddFundsGems(115, "Test");
+        Engine.Run(0.6f);
+        Assert.Equal("115", Text("Currencies/Gems"));
+    }
 }

@@ -133,6 +133,7 @@ public class MiscTests
     public void HelpersAnimateFollowAndOpenLinks()
     {
         TestGame.Start();
+        Find("Car").GetComponent<StreetPath>().enabled = false;
         Assert.Equal("Appear", Skeleton("Car").state.Value);
         Engine.Run(1);
         Assert.Equal(("DR", "dr"), (Skeleton("Car").state.Value, Clip("Car")));
@@ -169,6 +170,7 @@ public class MiscTests
     {
         TestGame.Start();
         var car = Find("Car");
+        car.GetComponent<StreetPath>().enabled = false;
         Engine.Run(1);
         string Move(float x, float y)
         {

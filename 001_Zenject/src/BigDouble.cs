@@ -128,7 +128,13 @@ namespace Big
         /// <summary>Whole numbers below 10^15 hold no fraction worth keeping, so the decimal helpers leave them.</summary>
         private bool HasFraction => exponent < 15;
 
-        private double ToDouble() => exponent < 0 ? mantissa / Math.Pow(10, -exponent) : mantissa * Math.Pow(10, exponent);
+        /// <summary>Within a tiny tolerance of a whole number it is that number: 1.15·10² is 115, not 114.99….</summary>
+        private double ToDouble()
+        {
+            double value = exponent < 0 ? mantissa / Math.Pow(10, -exponent) : mantissa * Math.Pow(10, exponent);
+            double whole = Math.Round(value);
+            return Math.Abs(value - whole) <= Math.Abs(value) * 1e-14 ? whole : value;
+        }
 
         /// <summary>Floors to the given number of decimals (through decimal, so 0.29 stays 0.29).</summary>
         public BigDouble Floor(int decimals)

@@ -1,10 +1,11 @@
 using UnityEngine.UI;
 using UnityEngine;
+using UniRx;
 using Zenject;
 
 
 /// <summary>
-/// Requires a Text component; Start does nothing with it or the injected TimeService.
+/// Shows the game's date from the injected TimeService in the required Text, kept current every frame.
 /// </summary>
 [RequireComponent(typeof(Text))]
 public class DebugDateText : MonoBehaviour {
@@ -13,8 +14,7 @@ public class DebugDateText : MonoBehaviour {
 	private TimeService TimeServ;
 
 	protected void Start () {
-
-
+		Observable.EveryUpdate().Select(_ => TimeServ.NowUTC()).SubscribeToText(GetComponent<Text>()).AddTo(this);
 	}
 
 }

@@ -45,6 +45,7 @@ namespace UnityEngine
                     Resume(c);
             coroutines.RemoveAll(c => c.done);
             Guard(UniRx.EngineHooks.RunFrame);
+            Input.NextFrame();
             for (int i = 0; i < destroyQueue.Count; i++)
                 if (destroyQueue[i].due <= Time.time)
                 {
@@ -116,12 +117,20 @@ namespace UnityEngine
             // The raycast asks every graphic filter on screen, as Unity's raycaster does.
             foreach (var filter in Active<ICanvasRaycastFilter>())
                 filter.IsRaycastLocationValid(default, null);
+            // Touch 0 at the object's screen point (the stand-in's cameras map world to screen as is).
+            var p = go.transform.position;
+            Input.touches = new[] { new Touch { phase = TouchPhase.Began, position = new Vector2(p.x, p.y) } };
+            Input.held = true;
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(new PointerEventData()));
             return true;
         }
 
         static void Release(GameObject go)
         {
+            // A touch no frame has seen yet stays Began for one frame, then Ends.
+            Input.held = false;
+            if (Input.touches[0].phase != TouchPhase.Began)
+                Input.touches[0].phase = TouchPhase.Ended;
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(new PointerEventData()));
             Send<IPointerClickHandler>(go, h => h.OnPointerClick(new PointerEventData()));
         }

@@ -122,10 +122,22 @@ namespace UnityEngine
 
     public static class Input
     {
-        /// <summary>No touches unless the host sets some.</summary>
+        /// <summary>No touches unless the host sets some or presses an object (Engine.Click/Hold).</summary>
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
+        internal static bool held;
+
+        /// <summary>After each frame, as Unity reports a finger: Began turns Stationary while held, else Ended; Ended is gone.</summary>
+        internal static void NextFrame()
+        {
+            if (touches.Length == 0)
+                return;
+            if (touches[0].phase == TouchPhase.Ended)
+                touches = new Touch[0];
+            else if (touches[0].phase == TouchPhase.Began)
+                touches[0].phase = held ? TouchPhase.Stationary : TouchPhase.Ended;
+        }
     }
 
     public struct Touch

@@ -26,6 +26,7 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y);
+        public override string ToString() => System.FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1})");
     }
 
     public struct Color

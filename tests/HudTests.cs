@@ -228,4 +228,13 @@ public class HudTests
         ui.ShowingSequence.Value = false;
         Assert.Equal(1, step.Value);
     }
+
+    [Fact]
+    public void GemsCounterShowsAWholeBigDoubleAsThatNumber()
+    {
+        TestGame.Start();
+        R<GameService>().AddFundsGems(115, "Test");
+        Engine.Run(0.6f);
+        Assert.Equal("115", Text("Currencies/Gems"));
+    }
 }

@@ -23,7 +23,7 @@ public static partial class Scenes
 
         // Saved hidden: the offer shows it once its delay has run.
         var bundle = Node(root, "BundleButton", false).AddComponent<IAPBundleButton>();
-        bundle.gameObject.AddComponent<Button>();
+        bundle.gameObject.AddComponent<Button>().onClick.AddListener(bundle.Buy);
         Set(bundle, "m_timerText", AddText(bundle.gameObject, "Timer"));
 
         var news = Add<NewsEventManager>(root, "NewsPanel");

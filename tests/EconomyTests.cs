@@ -39,7 +39,8 @@ public class EconomyTests
         Assert.True(Lot(1).Active.Value);
         Assert.True(Player.Money.Value < 101);
         Assert.False(Find("Lot1/UnlockButton").activeSelf);
-        Assert.True(Find("Lot1/PlantPower").activeSelf);
+        Assert.True(Find("Lot1/PowerUnlockButton").activeSelf);
+        Assert.False(Find("Lot1/PlantPower").activeSelf);
     }
 
     [Fact]
@@ -60,11 +61,12 @@ public class EconomyTests
         RaiseBakery();
         Assert.True(Find("Lot0/PlantPower/ShortageSlider").activeSelf);
         Pay(70);
-        Engine.Click(Find("Lot0/PlantPower"));
+        Engine.Click(Find("Lot0/PowerUnlockButton"));
+        Engine.Step();
         Engine.Click(Find("Lot0/PlantPower"));
         Engine.Step();
         Assert.Equal("2", Text("Lot0/PlantPower/Level"));
-        Assert.Equal(2, Player.LifetimePowers.Value);
+        Assert.Equal(1, Player.LifetimePowers.Value);
         Assert.True(Player.Money.Value < 1);
         Assert.False(Find("Lot0/PlantPower/ShortageSlider").activeSelf);
     }
@@ -139,9 +141,9 @@ public class EconomyTests
         game.Resolve<UIState>().MenuOpen.Value = Menu.Power;
         RaiseBakery();
         Assert.Equal("5", Text("InstaFix/FixButton/GemAmount"));
-        // 100 levels need 50 power: 58250 gold of power at 50 gold a second is 20 minutes.
+        // 100 levels need 50 power: unlock 50 + 50 levels from 20 = 23328 gold, at 50 gold a second 8 minutes.
         Lot(0).ConstructionLevel.Value = 100;
-        Assert.Equal("20", Text("InstaFix/FixButton/GemAmount"));
+        Assert.Equal("8", Text("InstaFix/FixButton/GemAmount"));
     }
 
     [Fact]

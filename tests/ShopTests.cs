@@ -186,6 +186,21 @@ public class ShopTests
     }
 
     [Fact]
+    public void BonusBuildingEventMultipliesItsLotsEarnings()
+    {
+        var c = TestGame.Start(remoteConfig: RemoteConfig(NewDataDir(),
+            "{\"news\": {\"Config\": {\"news_events\": \"NewsType\\tBonusBuildingMultiplier\\tMinutes\\nBonusBuilding\\t2\\t30\"}}}"));
+        c.Resolve<PlayerData>().NewsEventUnusedBuilding.Value = "Bsns_Bakery";
+        var earnings = c.Resolve<GameService>().EconomyRunners[0].EarnigsPerSecond;
+        var before = earnings.Value.ToFloat();
+        c.Resolve<AdService>().AdReady.Value = false;
+        Click("NewsPanel/ActivateButton");
+        Assert.Equal(2 * before, earnings.Value.ToFloat());
+        Jump(c, TimeSpan.FromMinutes(31));
+        Assert.Equal(before, earnings.Value.ToFloat());
+    }
+
+    [Fact]
     public void NewsEventEndsThenNextScoopCountsDown()
     {
         var c = TestGame.Start();

@@ -70,4 +70,9 @@ public class IAPBundleButton : MonoBehaviour
             .SubscribeToText(m_timerText)
             .AddTo(this);
     }
+
+    public void Buy()
+    {
+        IAPs.BuyIAP(IAPService.Items[Player.NextIAPBundleID.Value], "bundle");
+    }
 }

@@ -8,7 +8,8 @@ using Zenject;
 /// <summary>
 /// One lot's rules. Per second the lot earns its economy's profit per cycle times the construction
 /// level over the cycle time, multiplied by the blueprint level, the power milestones reached, the
-/// coin, love and character upgrades and the city multiplier; short of power it earns half. It needs
+/// coin, love and character upgrades, the city multiplier and a running BonusBuilding news event's
+/// multiplier when its building is on the lot; short of power it earns half. It needs
 /// powerPerLevel power levels per construction level (rounded down).
 /// </summary>
 public class LotEconomyRunner
@@ -18,6 +19,7 @@ public class LotEconomyRunner
     [Inject] private PlayerUpgrades upgrades;
     [Inject] private CharacterRunner characterRunner;
     [Inject] private BlueprintLevels blueprintLevels;
+    [Inject] private NewsEventRunner newsEvents;
 
     public LotState myState;
     public ReadOnlyReactiveProperty<BuildingState> BuildingState;
@@ -26,7 +28,7 @@ public class LotEconomyRunner
     public IObservable<bool> Automated;
     public ReadOnlyReactiveProperty<long> PowerRequirement;
     public ReadOnlyReactiveProperty<BigDouble> PowerUnlockPrice;
-    /// <summary>Price of the next power level; the first one is the unlock.</summary>
+    /// <summary>Price of the next planted power level; the unlock (level 1) is PowerUnlockPrice.</summary>
     public ReadOnlyReactiveProperty<BigDouble> CurrentPowerPrice;
     public IObservable<IEnumerable<MilestoneLevel>> PowerMilestones;
     public IObservable<IEnumerable<MilestoneLevel>> AquiredPowerMilestones;
@@ -45,7 +47,7 @@ public class LotEconomyRunner
         PowerRequirement = Economy.CombineLatest(myState.ConstructionLevel, (e, l) => (long)Math.Floor(l * e.powerPerLevel)).ToReadOnlyReactiveProperty();
         PowerShortage = myState.PowerLevel.CombineLatest(PowerRequirement, (p, r) => p < r).ToReadOnlyReactiveProperty();
         PowerUnlockPrice = Economy.Select(e => e.powerUnlockCost).ToReadOnlyReactiveProperty();
-        CurrentPowerPrice = Economy.CombineLatest(myState.PowerLevel, (e, p) => p == 0 ? e.powerUnlockCost : e.powerCost * BigDouble.Pow(e.powerCostMultiplier, p - 1)).ToReadOnlyReactiveProperty();
+        CurrentPowerPrice = Economy.CombineLatest(myState.PowerLevel, (e, p) => e.powerCost * BigDouble.Pow(e.powerCostMultiplier, Math.Max(p - 1, 0))).ToReadOnlyReactiveProperty();
 
         PowerMilestones = Observable.Return<IEnumerable<MilestoneLevel>>(economies.PowerMilestones);
         AquiredPowerMilestones = myState.PowerLevel.Select(p => economies.PowerMilestones.Where(m => m.level <= p).ToList());
@@ -53,6 +55,8 @@ public class LotEconomyRunner
         var blueprintMultiplier = BuildingState
             .Select(bs => bs.Level.AsObservable()).Switch()
             .Select(l => (BigDouble)blueprintLevels.CurrentLevel(l).ProfitMultiplier);
+        var newsMultiplier = newsEvents.ActiveNewsEvent.CombineLatest(newsEvents.BonusBuildingOrUnusedBuilding, myState.Building,
+            (e, id, b) => e.NewsType == NewsEventType.BonusBuilding && b.id == id ? e.BonusBuildingMultiplier : 1f);
         var milestoneMultiplier = AquiredPowerMilestones.Select(ms => ms.Aggregate(new BigDouble(1), (a, m) => a * m.multiplier));
         EarnigsPerSecond = Economy
             .CombineLatest(myState.ConstructionLevel, (e, l) => e.profit * (BigDouble)l / e.cycleSeconds)
@@ -63,6 +67,7 @@ public class LotEconomyRunner
             .CombineLatest(upgrades.CurrentLoveMultiplier, (a, b) => a * b)
             .CombineLatest(characterRunner.ProfitMultiplier, (a, b) => a * b)
             .CombineLatest(player.CityGlobalMultiplier, (a, b) => a * (BigDouble)b)
+            .CombineLatest(newsMultiplier, (a, m) => a * m)
             .CombineLatest(PowerShortage, (a, shortage) => shortage ? a * 0.5f : a)
             .ToReadOnlyReactiveProperty();
 

@@ -9,7 +9,7 @@ using Zenject;
 /// <summary>
 /// A lot's button that buys the next level with gold. The subclass names what is planted: price,
 /// level, milestones and the lifetime counter to raise; the button shows the price and level, a
-/// slider the way from the last milestone to the next, and is shown for active lots only.
+/// slider the way from the last milestone to the next, and is shown for active lots with power unlocked.
 /// </summary>
 [RequireComponent(typeof(Button))]
 public abstract class PlantingManager : LotSpecificManager
@@ -32,7 +32,7 @@ public abstract class PlantingManager : LotSpecificManager
     protected override void bindSubscriptions()
     {
         bindPriceAndLevel();
-        myState.Active.SubscribeToActive(gameObject).AddTo(this);
+        myState.Active.And(myState.Automated).SubscribeToActive(gameObject).AddTo(this);
 
         var price = Price.ToReadOnlyReactiveProperty().AddTo(this);
         price.Select(p => BigString.ToString(p, 2)).SubscribeToText(PriceText).AddTo(this);

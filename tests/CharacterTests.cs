@@ -163,6 +163,37 @@ public class CharacterTests
     }
 
     [Fact]
+    public void PrestigeCreditsKeysAndStartsANewCityKeepingTheRest()
+    {
+        game.AddFundsGems(50, "test");
+        game.AddFundsPrestigeMoney(60, "test");
+        var state = Roll();
+        game.AddFundsGold(1000);
+        Click("Lot1/UnlockButton");
+        game.AddFundsLove(100);
+        Click("Prestige/PrestigeButton");
+        Click("PrestigePopup/ConfirmButton");
+        Engine.Run(0.1f);
+        c = SceneContext.Current.Container;
+        Assert.True(Shown("HUD/PrestigeNewCity"));
+        Assert.Equal("2", Text(Find("Prestige"), "CitiesBuilt"));
+        Assert.Equal((53L, 1L, 1, 100L, 0L), (player.PrestigeMoney.Value.ToLong(), player.LifetimePrestiges.Value, player.SubPrestigeIndex.Value, player.LastPrestigeLifetimeLove.Value.ToLong(), player.Love.Value.ToLong()));
+        Assert.True(player.Money.Value < 1 && !player.CityState[1].Active.Value);
+        Assert.Equal((50L, 1L), (player.Gems.Value, player.CharacterStates.Single(s => s.data.id == state.data.id).Level.Value));
+    }
+
+    [Fact]
+    public void PrestigeBelowTheRequirementDoesNothing()
+    {
+        game.AddFundsLove(99);
+        Find("PrestigePopup").SetActive(true);
+        Click("PrestigePopup/ConfirmButton");
+        Engine.Step();
+        Assert.Same(c, SceneContext.Current.Container);
+        Assert.Equal((0L, 0L, 99L), (player.LifetimePrestiges.Value, player.PrestigeMoney.Value.ToLong(), player.Love.Value.ToLong()));
+    }
+
+    [Fact]
     public void RerollKeysAndGemsSlotsAndMaxLevelRules()
     {
         game.AddFundsPrestigeMoney(60, "test");

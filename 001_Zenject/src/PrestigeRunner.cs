@@ -2,21 +2,25 @@ using System;
 using System.Linq;
 using Big;
 using UniRx;
+using UnityEngine.SceneManagement;
 using Zenject;
 
 /// <summary>
 /// Prestige and characters. A character is unlocked while its level is above 0; two slots plus
 /// the bought ones hold them. Prestige needs the love earned since the last one to reach 100·3ⁿ
-/// after n prestiges; keys for love are √(love/10), and love for coins is √(coins/100).
+/// after n prestiges; keys for love are √(love/10), and love for coins is √(coins/100). Each theme
+/// has three cities (the prestige popup's locations).
 /// </summary>
 public class PrestigeRunner
 {
     private const int BaseSlots = 2;
     private const long SlotGems = 100;
+    private const int CitiesPerTheme = 3;
 
     [Inject] private PlayerData player;
     [Inject] private Economies economies;
     [Inject] private GameService game;
+    [Inject] private SaveLoad saveLoad;
 
     public ReadOnlyReactiveProperty<int> UnlockedCharacters;
     public IObservable<int> AvailableSlots;
@@ -27,7 +31,7 @@ public class PrestigeRunner
     public ReadOnlyReactiveProperty<BigDouble> LoveRequiredToPrestige;
     public IObservable<BigDouble> NextCharacterUnlockPrice;
     public IObservable<float> PrestigeRequirementReachedPercentage;
-    public IObservable<bool> CanPrestige;
+    public ReadOnlyReactiveProperty<bool> CanPrestige;
 
     private Subject<CharacterState> characterUnlocked = new Subject<CharacterState>();
 
@@ -47,7 +51,7 @@ public class PrestigeRunner
         var loveEarned = player.LifetimeLove.CombineLatest(player.LastPrestigeLifetimeLove, (lifetime, last) => lifetime - last);
         PrestigeMoneyAvailableFromPrestige = loveEarned.Select(calculateRelicsGained).ToReadOnlyReactiveProperty();
         PrestigeRequirementReachedPercentage = loveEarned.CombineLatest(LoveRequiredToPrestige, (earned, required) => Math.Min(1f, (earned / required).ToFloat()));
-        CanPrestige = loveEarned.CombineLatest(LoveRequiredToPrestige, (earned, required) => earned >= required).DistinctUntilChanged();
+        CanPrestige = loveEarned.CombineLatest(LoveRequiredToPrestige, (earned, required) => earned >= required).ToReadOnlyReactiveProperty();
     }
 
     /// <summary>Pays the next unlock price in keys for a random locked character and unlocks it at level 1.</summary>
@@ -61,6 +65,30 @@ public class PrestigeRunner
             character.Level.Value = 1;
             characterUnlocked.OnNext(character);
         }, new System.Collections.Generic.Dictionary<string, string> { { "Character", character.data.id.ToString() } });
+    }
+
+    /// <summary>
+    /// Credits the keys on offer and moves to the next city (the next theme after its third): the
+    /// city starts anew as in a new game, all else stays. Saves and loads Main again.
+    /// </summary>
+    public void Prestige()
+    {
+        if (!CanPrestige.Value) return;
+        game.AddFundsPrestigeMoney(PrestigeMoneyAvailableFromPrestige.Value, "Prestige");
+        player.LastPrestigeLifetimeLove.Value = player.LifetimeLove.Value;
+        player.LifetimePrestiges.Value++;
+        player.SubPrestigeIndex.Value = (player.SubPrestigeIndex.Value + 1) % CitiesPerTheme;
+        if (player.SubPrestigeIndex.Value == 0)
+            player.EpicPrestigeIndex.Value = (player.EpicPrestigeIndex.Value + 1) % Enum.GetValues(typeof(EpicLocation)).Length;
+        var fresh = BaseDataFactory.NewGame(0);
+        player.CityState = fresh.CityState;
+        player.Money.Value = fresh.Money.Value;
+        player.Love.Value = fresh.Love.Value;
+        player.CoinUpgrades.Value = fresh.CoinUpgrades.Value;
+        player.LoveUpgrades.Value = fresh.LoveUpgrades.Value;
+        player.PrestigeHappened.Value = true;
+        saveLoad.Save(player, "prestige");
+        SceneManager.LoadScene("Main");
     }
 
     public BigDouble loveForCoins(BigDouble coins)

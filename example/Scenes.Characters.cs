@@ -89,7 +89,7 @@ public static partial class Scenes
         Set(amount, "m_keySlerp", slerp);
         Set(amount, "m_locations", new[] { Node(keys, "City0").transform, Node(keys, "City1").transform, Node(keys, "City2").transform });
         Node(keys, "Car").AddComponent<PrestigeCarManager>();
-        AddButton(keys, "ConfirmButton", () => root.GetComponent<Zenject.SceneContext>().Container.Resolve<PrestigeRunner>().Prestige());
+        AddButton(keys, "ConfirmButton", () => SceneContext.Current.Container.Resolve<PrestigeRunner>().Prestige());
         AddButton(keys, "CloseButton", () => keys.SetActive(false));
     }
 

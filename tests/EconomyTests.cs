@@ -126,9 +126,9 @@ public class EconomyTests
         game.Resolve<UIState>().MenuOpen.Value = Menu.Power;
         RaiseBakery();
         Assert.Equal("5", Text("InstaFix/FixButton/GemAmount"));
-        // 100 levels need 50 power: unlock 50 + 50 levels from 20 = 23328 gold, at 50 gold a second 8 minutes.
-        Lot(0).ConstructionLevel.Value = 100;
-        Assert.Equal("8", Text("InstaFix/FixButton/GemAmount"));
+        // 200 levels need 100 power: the unlock (level 1, 50 gold) and 99 levels from 20 gold (x1.1 each), 2505410 gold at 100 a second.
+        Lot(0).ConstructionLevel.Value = 200;
+        Assert.Equal("418", Text("InstaFix/FixButton/GemAmount"));
     }
 
     [Fact]

@@ -91,7 +91,7 @@ public class InstaShortageManager : MonoBehaviour
     IObservable<BigDouble> powerUpgradePrice(LotEconomyRunner runner)
     {
         return runner.myState.PowerLevel
-            .CombineLatest(runner.PowerRequirement, (powerLevel, requirement) => requirement - powerLevel)
+            .CombineLatest(runner.PowerRequirement, (powerLevel, requirement) => requirement - Math.Max(powerLevel, 1))
             .Select(neededUpgrades => geometricSequence(runner.Economy.Value.powerCostMultiplier, neededUpgrades) * runner.CurrentPowerPrice.Value)
             .CombineLatest(runner.myState.Automated.Select(a => a ? Observable.Return((BigDouble)0L) : runner.PowerUnlockPrice).Switch(), (a, b) => a + b);
     }

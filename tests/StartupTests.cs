@@ -103,6 +103,14 @@ public class StartupTests
     }
 
     [Fact]
+    public void ACloudSyncThatNeverAnswersIsGivenUpAndMainLoads()
+    {
+        TestGame.Start(beforeLoad: () => Observable.EveryUpdate().Take(1).Subscribe(_ =>
+            SceneContext.Current.Container.Resolve<CloudInit>().cloudSyncResolved = new Subject<float>()));
+        Assert.Equal("Main", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
     public void CloudCopyAheadIsTakenWithItsClockOffsetOnlyWhenLoggedIn()
     {
         CloudSaveStore.Folder = TestGame.NewDataDir();

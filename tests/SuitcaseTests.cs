@@ -106,6 +106,21 @@ public class SuitcaseTests
     }
 
     [Fact]
+    public void TwoBlueprintRewardsForOneBuildingEachStartFromTheirOwnCount()
+    {
+        var dir = NewDataDir();
+        var c = TestGame.Start(dir, RemoteConfig(dir, "{\"s\": {\"Config\": {\"suitcases\": \"suitcase\\treward\\nNormal\\tBlueprintCommonX1\\nNormal\\tBlueprintCommonX2\"}}}"));
+        var player = c.Resolve<PlayerData>();
+        var commons = player.BuildingStates.Where(s => s.Building.Rarity == BuildingRarity.Common && s.Level.Value == 1).ToList();
+        commons.Skip(1).ToList().ForEach(s => s.Level.Value = 0);
+        player.LifetimeSuitcases.Value = 1;
+        c.Resolve<GameService>().AddNormalSuitcase(1);
+        Open(c, "");
+        Engine.Hold(Find(S + "TouchController"), 2);
+        Assert.Equal(("1", "2/3", 4), (Text(P + "Level"), Text(P + "Blueprints"), commons[0].Level.Value));
+    }
+
+    [Fact]
     public void SilverAndDiamondOpenTheirOwnContents()
     {
         var c = TestGame.Start();

@@ -224,9 +224,11 @@ public class DebugManager : MonoBehaviour {
   }
 
   public void UpgradeCharacterLevel(long levels) {
-    // Parse throws on non-numeric input; Find yields null for an unknown id.
-    var id = System.Int32.Parse (CharacterIdToUpgrade.text);
+    // Non-numeric input or an id no character has changes nothing.
+    int id;
+    if (!System.Int32.TryParse (CharacterIdToUpgrade.text, out id)) return;
     var character = game.Player.CharacterStates.Find(s => s.data.id == id);
+    if (character == null) return;
 
     // Level is clamped to the character's maxLevel.
     character.Level.Value = System.Math.Min (character.Level.Value + levels, character.data.maxLevel);

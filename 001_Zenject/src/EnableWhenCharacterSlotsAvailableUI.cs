@@ -22,7 +22,7 @@ public class EnableWhenCharacterSlotsAvailableUI : MonoBehaviour {
     // Shown when unlocked characters fill all available slots but not every character is unlocked
     // yet, so more slots are worth buying.
     var slotsToShow = Observable.CombineLatest (prestigeRunner.UnlockedCharacters, prestigeRunner.AvailableSlots, (c, max) => c >= max && c < maxSlots); 
-    slotsToShow.SubscribeToActive(gameObject);
+    slotsToShow.SubscribeToActive(gameObject).AddTo(this);
   }
 
   public void IncreaseCapacity () {

@@ -13,6 +13,6 @@ public class EnableWhenCharacterSlotsMaxedOutUI : MonoBehaviour {
   void Init () {
     var maxSlots = playerData.CharacterStates.Count;
     // Active once every character is unlocked.
-    prestigeRunner.UnlockedCharacters.Select(c => c >= maxSlots).SubscribeToActive(gameObject);
+    prestigeRunner.UnlockedCharacters.Select(c => c >= maxSlots).SubscribeToActive(gameObject).AddTo(this);
   }
 }

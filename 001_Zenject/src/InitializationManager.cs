@@ -70,7 +70,7 @@ public class InitializationManager : MonoBehaviour
         // Waits for the first cloud sync result but gives up after 10 seconds; disposing the yield
         // instruction ends the subscription.
         var cloud = cloudInit.cloudSyncResolved.Timeout(TimeSpan.FromSeconds(10)).Take(1);
-        using (var cloudYield = cloud.ToYieldInstruction())
+        using (var cloudYield = cloud.ToYieldInstruction(throwOnError: false))
         {
             yield return cloudYield;
         }

@@ -60,8 +60,10 @@ public class PostcardRenderer : MonoBehaviour
         RenderTexture tmpSnapshot = RenderTexture.GetTemporary(1024, 1024);
         m_imageCamera.targetTexture = tmpImage;
         m_snapshotCamera.targetTexture = tmpSnapshot;
-        // Copies the material so setting its texture leaves the shared asset untouched.
-        m_snapshot.material = new Material(m_snapshot.material);
+        // Copies the material so setting its texture leaves the shared asset untouched; the copy is
+        // destroyed and the shared one put back below.
+        Material sharedMaterial = m_snapshot.material;
+        m_snapshot.material = new Material(sharedMaterial);
         m_snapshot.material.mainTexture = m_snapshotCamera.targetTexture;
 
         // Unity doesnt write and something gets cleared if we dont wait
@@ -96,8 +98,11 @@ public class PostcardRenderer : MonoBehaviour
         {
             Debug.LogWarning(e);
         }
+        Destroy(imageTexture);
 
         m_snapshot.material.mainTexture = null;
+        Destroy(m_snapshot.material);
+        m_snapshot.material = sharedMaterial;
 
         m_snapshotCamera.targetTexture = null;
         m_imageCamera.targetTexture = null;

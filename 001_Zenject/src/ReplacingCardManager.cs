@@ -156,14 +156,16 @@ public class ReplacingCardManager : MonoBehaviour, ICardManager
         var oldBuildingState = playerData.BuildingStates.Find(bs => bs.Building == lotState.Building.Value);
         uiState.BuildingReplaced.OnNext(lotState);
 
-        // Love is captured now because the info may change before the delayed purchase runs.
+        // Love and price are captured now because the info may change before the delayed purchase
+        // runs.
         var loveGained = info.LoveGained.Value;
+        var price = info.Price.Value;
         // The purchase waits two seconds after the replaced event. It is tied to the root object
         // so it still runs if this card is destroyed first.
         Observable.Timer(TimeSpan.FromSeconds(2))
           .Subscribe(_ =>
           {
-              gameService.BuyWithGold(info.Price.Value, () =>
+              gameService.BuyWithGold(price, () =>
               {
 
                   gameService.AddFundsLove(loveGained);

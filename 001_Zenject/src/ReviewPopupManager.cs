@@ -47,7 +47,7 @@ public class ReviewPopupManager : MonoBehaviour
         // Skip(1) ignores the current value at subscription, so only a new erection can trigger.
         // It fires when the count past the first threshold is a multiple of the delay, e.g. first
         // 3 and delay 5 fire at 3, 8, 13.
-        GameReviewTrigger = game.Player.BuildingsErected.Skip(1).Select(erections => (erections - game.settings.FirstPrestigeNumberForReview) % game.settings.DelayInPrestigesForReview == 0).ToSequentialReadOnlyReactiveProperty<bool>();
+        GameReviewTrigger = game.Player.BuildingsErected.Skip(1).Select(erections => erections >= game.settings.FirstPrestigeNumberForReview && (erections - game.settings.FirstPrestigeNumberForReview) % game.settings.DelayInPrestigesForReview == 0).ToSequentialReadOnlyReactiveProperty<bool>();
         // The popup opens only while the trigger is true and the review service is ready.
         GameReviewTrigger.CombineLatest(reviewService.ReadyForReview, (reviewTriggered, reviewReady) => reviewTriggered && reviewReady).Where(showPopup => showPopup).Subscribe(_ => ShowReviewPopUp()).AddTo(this);
     }

@@ -24,6 +24,11 @@ public static class RewardExt
             case RewardType.multiplyCoins:
             case RewardType.addToExp:
             case RewardType.addToSuitcases:
+            case RewardType.addToSilverSuitcases:
+            case RewardType.addToGoldenSuitcases:
+            case RewardType.multiplyCoinRate:
+            case RewardType.addToKeys:
+            case RewardType.addToDiamondSuitcases:
                 return true;
             default:
                 return false;
@@ -37,6 +42,9 @@ public static class RewardExt
             case RewardType.addToHours:
             case RewardType.addToDays:
             case RewardType.multiplyGlobal:
+            case RewardType.deliveriesMultiplier:
+            case RewardType.addToCarnivalRewards:
+            case RewardType.suitcaseFromAdChanceTo:
                 return true;
             default:
                 return false;

@@ -85,7 +85,9 @@ public class RewardService
     public RewardGiven AddResourceReward(Reward reward, IncomeType incomeType) {
         // The amount is read once from the live property before the switch, so the grant uses the
         // value at the moment of granting, not later updates.
-        BigDouble amount = RewardAmount(reward, incomeType).Value;
+        var amountProperty = RewardAmount(reward, incomeType);
+        BigDouble amount = amountProperty.Value;
+        amountProperty.Dispose();
         switch(reward.Type) {
             case RewardType.addToGems:         return AddResourceReward(reward, () => playerData.Gems.Value,               () => gameService.AddFundsGems(amount.ToInt(), incomeType.ToString()));
             case RewardType.addToKeys:         return AddResourceReward(reward, () => playerData.PrestigeMoney.Value,      () => gameService.AddFundsPrestigeMoney(amount, incomeType.ToString()));

@@ -53,6 +53,6 @@ public class StructureSelectManager : LotSpecificManager
 
     info.MaxLove
       .Select( love => love.ToString(2) )
-      .SubscribeToText(MaximumLove);
+      .SubscribeToText(MaximumLove).AddTo(this);
   }
 }

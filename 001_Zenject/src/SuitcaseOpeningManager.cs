@@ -122,9 +122,8 @@ public class SuitcaseOpeningManager : MonoBehaviour
         Observable.Merge(oldLevelSteps, resourceLevelSteps.Select(_ => 1))
             .Where(_ => animator.GetCurrentAnimatorStateInfo(0).fullPathHash != animationStateHashes[animationStateHashes.Length-1]).Subscribe(_ => animator.SetTrigger("BlueprintFinished"));
 
-        // Level minus the rewarded amount gives the count before this suitcase, used to pick the
-        // level the animation starts from.
-        var previousLevelSteps = buildingSuitcase.Select(s => s.BuildingState.Level.Value - s.Reward.Amount());
+        // The count before this suitcase, used to pick the level the animation starts from.
+        var previousLevelSteps = buildingSuitcase.Select(s => s.Before.ToInt());
         var blueprintLevel = previousLevelSteps.Select(level => this.blueprintLevels.CurrentLevel(level)).ToReactiveProperty();
 
         var previousLevel = blueprintLevel.Select(level => level.BlueprintRequirement).ToReadOnlyReactiveProperty();

@@ -95,6 +95,6 @@ public class TSVParser
       .Skip(1);
 
     foreach (var row in content)
-      Debug.Log("tsv row: " + row);
+      Debug.Log("tsv row: " + string.Join("\t", row));
   }
 }

@@ -85,7 +85,7 @@ public class TutorialGoalManager : MonoBehaviour
                 break;
             case PlayerGoalTaskType.Taxbreaks:
                 // Only whole hours are passed, so a taxbreak of 5400 seconds is shown as 1.
-                output = m_localizationService.Text(data.GoalText, TimeSpan.FromSeconds(m_gameSettings.TaxbreakDuration).Hours);
+                output = m_localizationService.Text(data.GoalText, (int)TimeSpan.FromSeconds(m_gameSettings.TaxbreakDuration).TotalHours);
 
                 break;
             default:

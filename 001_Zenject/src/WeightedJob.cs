@@ -26,13 +26,14 @@ internal class WeightedJob
 
     static float stepSize = 10f;
     /// <summary>
-    /// Each job emits 0, its weighted values, then 1, each delayed 10 ms, so the bar visibly steps.
+    /// Each job emits 0, its weighted values, then its weight, each delayed 10 ms, so the bar
+    /// visibly steps.
     /// </summary>
     public IObservable<float> weightedJob() =>
         Observable.Concat(
             Observable.Return(0f).Delay(TimeSpan.FromMilliseconds(stepSize)),
             job.Select(p => p * Weight).Delay(TimeSpan.FromMilliseconds(stepSize)),
-            Observable.Return(1f).Delay(TimeSpan.FromMilliseconds(stepSize)));
+            Observable.Return(Weight).Delay(TimeSpan.FromMilliseconds(stepSize)));
 
     public static IObservable<float> AsObservable(IEnumerable<WeightedJob> jobs)
     {
@@ -46,7 +47,7 @@ internal class WeightedJob
                 agg.Item1 + sj.Weight,
                 Observable.Concat(
                     agg.Item2,
-                    sj.weightedJob().Select(p => itemScale *p + agg.Item1 + startStep)))).Item2.Select(progress =>  progress / max);
+                    sj.weightedJob().Select(p => itemScale *p + agg.Item1 + startStep * sj.Weight)))).Item2.Select(progress =>  progress / max);
     }
 
     public static IObservable<float> ActionToObservable(Action a)

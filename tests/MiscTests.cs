@@ -91,7 +91,7 @@ public class MiscTests
         foreach (var b in new[] { "AddGems", "AddKeys", "AddSuitcase", "AddXp", "AddGlobalMultiplier", "OpenAllPlots", "PowerAll", "UpgradeCharacter", "SkipTutorial" })
             Click("DebugMenu/DebugPanel/" + b + "Button");
         Assert.Equal((50L, 50L, 1, 50L, 3), (player.Gems.Value, player.PrestigeMoney.Value.ToLong(), player.UnopenedSuitcases.Value, player.Experience.Value, player.CityGlobalMultiplier.Value));
-        Assert.All(player.CityState, lot => Assert.Equal((1L, 1L), ((long)lot.ConstructionLevel.Value, (long)lot.PowerLevel.Value)));
+        Assert.All(player.CityState, lot => Assert.Equal((1L, 1L), (lot.ConstructionLevel.Value, lot.PowerLevel.Value)));
         Assert.Equal(1, player.CharacterStates.Find(s => s.data.id == 1).Level.Value);
         Assert.Equal(c.Resolve<Economies>().PlayerGoals.Count - 1, player.TutorialStep.Value);
         Click("DebugMenu/DebugPanel/OpenUrlButton");

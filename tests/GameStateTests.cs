@@ -58,7 +58,7 @@ public class GameStateTests
     }
 
     [Fact]
-    public void FirstCommitParsersReadTheShippedTables()
+    public void ParsersReadTheShippedTables()
     {
         var c = TestGame.Start();
         var player = c.Resolve<PlayerData>();

@@ -76,7 +76,7 @@ public class RewardService
                 }
                 // The new level is Amount added to the current level, so an unowned building at
                 // level 0 becomes level Amount.
-                return AddUnqieBuildingReward(reward, state, () => (BigDouble) state.Level.Value, 
+                return AddUniqueBuildingReward(reward, state, () => (BigDouble) state.Level.Value, 
                     () => state.Level.Value += reward.IntAmount());
             default: throw new SystemException("Don't know what to do with reward: " + reward.Type);
         }
@@ -223,7 +223,7 @@ public class RewardService
         };
     }
 
-    private BuildingRewardedSuitcase AddUnqieBuildingReward(Reward reward, BuildingState state, Func<BigDouble> getter, Action rewardAction) {
+    private BuildingRewardedSuitcase AddUniqueBuildingReward(Reward reward, BuildingState state, Func<BigDouble> getter, Action rewardAction) {
         int before = state.Level.Value;
         rewardAction();
         int after = state.Level.Value;

@@ -39,7 +39,7 @@ public class ZaltatiaRunner {
                                                           .ToReadOnlyReactiveProperty();
 
     UnlockedPlayers = zaltatiaPlayerUrl.Where(p => !p.owned).Select(p => p.player);
-    var UnlockedZaltatiaPlayers = zaltatiaPlayerUrl.Where(p => p.owned == true).Select(p => p.player);
+    var AlreadyUnlockedPlayers = zaltatiaPlayerUrl.Where(p => p.owned == true).Select(p => p.player);
 
     UnlockedPlayers.Subscribe(p => playerData.ZaltatiaPlayers.Add(p)).AddTo(root);
     // The player name key is built from the enum's integer value, so reordering the enum changes
@@ -51,7 +51,7 @@ public class ZaltatiaRunner {
       }).Subscribe(notif => uiState.Notifications.OnNext(notif)).AddTo(root);
 
 
-    UnlockedZaltatiaPlayers.Select(p => (int)p).Select(p => localization.Text("Zaltatia.Helicopter.Notification.PlayerName" + p)).Select(name => localization.Text("Zaltatia.HelicopterAlreadyUnlocked.Notification", name)).Delay(TimeSpan.FromSeconds(1))
+    AlreadyUnlockedPlayers.Select(p => (int)p).Select(p => localization.Text("Zaltatia.Helicopter.Notification.PlayerName" + p)).Select(name => localization.Text("Zaltatia.HelicopterAlreadyUnlocked.Notification", name)).Delay(TimeSpan.FromSeconds(1))
     .SelectMany(message => {
         return uiState.MenuOpen.Where(m => m == Menu.None).Take(1).Select(_ => message);
       }).Subscribe(notif => uiState.Notifications.OnNext(notif)).AddTo(root);

@@ -17,7 +17,7 @@ public class ToggleChange : MonoBehaviour {
     // Only pointer clicks are observed, so setting isOn from code never invokes OnChange.
     toggle.OnPointerClickAsObservable()
      .Where(_ => toggle.isOn == fireWhenToggledOn)
-     .Subscribe(amount => {
+     .Subscribe(_ => {
       OnChange.Invoke();
     })
     .AddTo(this);

@@ -58,7 +58,7 @@ public class TimeService {
 
   public virtual long NowTicks() {
     // Ticks are 100 ns, so 2.5 s after the last sync adds 25,000,000 ticks.
-    return zeroTicks + Convert.ToInt64((Time.unscaledTime - zeroUnityTime) * 10000000) - serverUtcOffset;
+    return zeroTicks + Convert.ToInt64((Time.unscaledTime - zeroUnityTime) * TimeSpan.TicksPerSecond) - serverUtcOffset;
   }
 
   public long SyncFromServerTime(long serverTicks) {

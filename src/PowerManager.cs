@@ -37,8 +37,7 @@ public class PowerManager : PlantingManager
 						// Fraction of the way from the previous milestone to the next; for
 						// requirement 12 between 10 and 20 this gives 0.2. It is not clamped, and
 						// equal bounds divide by zero.
-						float value = (float)(requirement - previousLevelCount)/(float)(nextLevelCount - previousLevelCount);
-						return value;
+						return (float)(requirement - previousLevelCount)/(float)(nextLevelCount - previousLevelCount);
 					}).Subscribe(v =>
         {
             ShortageSlider.value = v;

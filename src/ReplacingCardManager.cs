@@ -108,7 +108,7 @@ public class ReplacingCardManager : MonoBehaviour, ICardManager
 
         // Total earnings are scaled to one minute, and the levels below are what that minute of
         // income could afford.
-        var gameEarnings = gameService.TotalEarningsPerSecond.Select(e => e * (BigDouble)60L); // per minute
+        var gameEarnings = gameService.TotalEarningsPerSecond.Select(e => e * 60L); // per minute
         // Levels are clamped to at least 1, so a zero or negative affordable level still shows a
         // level-1 estimate.
         gameEarnings.Select(money => newEconomyRunner.affordsConstructionLevel(info.replacingEconomy, money)).Select(level => System.Math.Max(level, 1L))
@@ -119,7 +119,7 @@ public class ReplacingCardManager : MonoBehaviour, ICardManager
         var secondsInDay = 86400;
         // Earnings per second times 86400 gives a daily figure, e.g. 2.5 per second shows as
         // 216000.
-        newEconomyRunner.EarnigsPerSecond.Select(m => m * (BigDouble)(long)secondsInDay).Select(m => Big.BigString.ToString(m, 2)).SubscribeToText(EstimatedProfits).AddTo(this);
+        newEconomyRunner.EarnigsPerSecond.Select(m => m * secondsInDay).Select(m => Big.BigString.ToString(m, 2)).SubscribeToText(EstimatedProfits).AddTo(this);
     }
 
     private void refreshBuildingVisualState(BuildingState state, int visualLvl)

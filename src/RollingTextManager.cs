@@ -16,13 +16,13 @@ public class RollingTextManager : MonoBehaviour
     private bool m_roll;
     [SerializeField]
     private bool m_big = true;
-    private BigDouble m_rollTarget = (BigDouble)0L;
+    private BigDouble m_rollTarget = 0L;
     /// <summary>
     /// The value starts negative so the first SetTarget shows its target at once instead of rolling
     /// from zero.
     /// </summary>
-    private BigDouble m_rollValue = (BigDouble)(-1L);
-    private BigDouble m_rollSpeed = (BigDouble)0L;
+    private BigDouble m_rollValue = -1L;
+    private BigDouble m_rollSpeed = 0L;
 
     [Inject]
     protected void Init()
@@ -39,7 +39,7 @@ public class RollingTextManager : MonoBehaviour
 
         // The speed is fixed when the target is set, so the roll takes about half a second
         // whatever the distance.
-        m_rollValue += m_rollSpeed * (Big.BigDouble)(double)Time.deltaTime;
+        m_rollValue += m_rollSpeed * Time.deltaTime;
 
         // Clamp to the target so overshoot from a large frame time never shows.
         if (m_rollValue >= m_rollTarget)
@@ -67,10 +67,10 @@ public class RollingTextManager : MonoBehaviour
     {
         m_rollTarget = value;
         // Twice the gap per second covers the gap in 0.5 s, matching Duration.
-        m_rollSpeed = (m_rollTarget - m_rollValue) * (BigDouble)2d;
+        m_rollSpeed = (m_rollTarget - m_rollValue) * 2d;
 
         // Only increases are animated; decreases, or an unset value, jump straight to the target.
-        if (m_rollValue < (BigDouble)0L || m_rollTarget < m_rollValue)
+        if (m_rollValue < 0L || m_rollTarget < m_rollValue)
         {
             m_rollValue = value;
             m_text.text = m_big ? Big.BigString.ToString(m_rollValue.Floor(2), 2) : m_rollValue.ToLong().ToString();

@@ -76,7 +76,7 @@ public class RewardService
                 }
                 // The new level is Amount added to the current level, so an unowned building at
                 // level 0 becomes level Amount.
-                return AddUniqueBuildingReward(reward, state, () => (BigDouble) state.Level.Value, 
+                return AddUniqueBuildingReward(reward, state, () => state.Level.Value, 
                     () => state.Level.Value += reward.IntAmount());
             default: throw new SystemException("Don't know what to do with reward: " + reward.Type);
         }
@@ -109,13 +109,13 @@ public class RewardService
                 // Coin-rate rewards pay Amount minutes of current total earnings, e.g. 5/s with
                 // Amount 10 gives 5*60*10 = 3000 coins.
                 return gameService.TotalEarningsPerSecond
-                    .Select(s => s * (BigDouble) 60 * (BigDouble) reward.Amount)
+                    .Select(s => s * 60 * reward.Amount)
                     .Select(a => a.RoundSmall())
                     .ToReadOnlyReactiveProperty();
             case RewardType.multiplyCoins:
-                BigDouble minCoins = (BigDouble) 1;
+                BigDouble minCoins = 1;
                 if (incomeType == IncomeType.GIFT || incomeType == IncomeType.SUITCASE) {
-                    minCoins = (BigDouble) settings.GiftMinCoins;
+                    minCoins = settings.GiftMinCoins;
                 }
                 IObservable<BigDouble> rawCoins;
                 if (incomeType == IncomeType.IAP) {
@@ -123,45 +123,45 @@ public class RewardService
                     // prestige, so purchases stay worth the same as the game progresses.
                     rawCoins = prestigeRunner.LoveRequiredToPrestige
                         .Select(l => prestigeRunner.coinsRequiredForLoveAmount(l))
-                        .Select(l => l * (BigDouble) reward.Amount);
+                        .Select(l => l * reward.Amount);
                 } else {
                     // Outside IAP the reward is treated as a multiplier on what is held, so only
                     // the extra part is added: Amount 2 with 500 coins adds 500. Amount 1 or less
                     // gives zero or negative before the minimum applies.
-                    rawCoins = playerData.Money.Select(m => m * (BigDouble) (reward.Amount - 1f));
+                    rawCoins = playerData.Money.Select(m => m * (reward.Amount - 1f));
                 }
                 return rawCoins
                     .Select(c => c.RoundSmall())
                     .Select(c => BigDouble.Max(c, minCoins))
                     .ToReadOnlyReactiveProperty();
             case RewardType.multiplyLove:
-                BigDouble minLove = (BigDouble) 1;
+                BigDouble minLove = 1;
                 if (incomeType == IncomeType.GIFT || incomeType == IncomeType.SUITCASE) {
-                    minLove = (BigDouble) settings.GiftMinLove;
+                    minLove = settings.GiftMinLove;
                 }
                 IObservable<BigDouble> rawLove;
                 // IAP and daily love rewards scale with the love required to prestige; other
                 // sources multiply current love the same way coins do.
                 if (incomeType == IncomeType.IAP || incomeType == IncomeType.DAILY) {
                     rawLove = prestigeRunner.LoveRequiredToPrestige
-                        .Select(l => l * (BigDouble) reward.Amount);
+                        .Select(l => l * reward.Amount);
                 } else {
-                    rawLove = playerData.Love.Select(l => l * (BigDouble) (reward.Amount - 1f));
+                    rawLove = playerData.Love.Select(l => l * (reward.Amount - 1f));
                 }
                 return rawLove
                     .Select(l => l.RoundSmall())
                     .Select(l => BigDouble.Max(l, minLove))
                     .ToReadOnlyReactiveProperty();
             case RewardType.addToKeys:
-                BigDouble minKeys = (BigDouble) 1;
+                BigDouble minKeys = 1;
                 return prestigeRunner.LoveRequiredToPrestige
                     .Select(l => prestigeRunner.calculateRelicsGained(l))
-                    .Select(k => k * (BigDouble) reward.Amount)
+                    .Select(k => k * reward.Amount)
                     .Select(k => BigDouble.Max(k, minKeys))
                     .ToReadOnlyReactiveProperty();
         }
         // Every other type pays its flat Amount, rounded, and never changes.
-        return Observable.Return(new BigDouble((double) reward.Amount).RoundSmall()).ToReadOnlyReactiveProperty();
+        return Observable.Return(new BigDouble(reward.Amount).RoundSmall()).ToReadOnlyReactiveProperty();
     }
 
     public RewardGiven AddBoosterReward(Reward reward, IncomeType incomeType) {
@@ -231,8 +231,8 @@ public class RewardService
         return new BuildingRewardedSuitcase {
             BuildingState = state,
             Reward = reward,
-            Before = (BigDouble) before,
-            After = (BigDouble) after
+            Before = before,
+            After = after
         };
     }
 

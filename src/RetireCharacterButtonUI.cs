@@ -80,7 +80,7 @@ public class RetireCharacterButtonUI : MonoBehaviour
             characterRunner.CharacterRetirements.OnNext(new CharacterRetirement()
             {
                 previousLevel = prestigeLevel,
-                gemCost = (Big.BigDouble)gemCost,
+                gemCost = gemCost,
                 characterData = CharacterStates.Value.data
             });
         }, null);

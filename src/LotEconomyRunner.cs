@@ -59,14 +59,14 @@ public class LotEconomyRunner
             (e, id, b) => e.NewsType == NewsEventType.BonusBuilding && b.id == id ? e.BonusBuildingMultiplier : 1f);
         var milestoneMultiplier = AquiredPowerMilestones.Select(ms => ms.Aggregate(new BigDouble(1), (a, m) => a * m.multiplier));
         EarnigsPerSecond = Economy
-            .CombineLatest(myState.ConstructionLevel, (e, l) => e.profit * (BigDouble)l / e.cycleSeconds)
+            .CombineLatest(myState.ConstructionLevel, (e, l) => e.profit * l / e.cycleSeconds)
             .CombineLatest(upgrades.ProductionTimeMultiplier, (a, b) => a / b)
             .CombineLatest(blueprintMultiplier, (a, b) => a * b)
             .CombineLatest(milestoneMultiplier, (a, b) => a * b)
             .CombineLatest(upgrades.ProfitMultiplier, (a, b) => a * b)
             .CombineLatest(upgrades.CurrentLoveMultiplier, (a, b) => a * b)
             .CombineLatest(characterRunner.ProfitMultiplier, (a, b) => a * b)
-            .CombineLatest(player.CityGlobalMultiplier, (a, b) => a * (BigDouble)b)
+            .CombineLatest(player.CityGlobalMultiplier, (a, b) => a * b)
             .CombineLatest(newsMultiplier, (a, m) => a * m)
             .CombineLatest(PowerShortage, (a, shortage) => shortage ? a * 0.5f : a)
             .ToReadOnlyReactiveProperty();
@@ -84,7 +84,7 @@ public class LotEconomyRunner
     /// <summary>Credits the income the lot makes in the given time.</summary>
     public void TimeSkip(long ticks)
     {
-        var earned = EarnigsPerSecond.Value * (BigDouble)((double)ticks / TimeSpan.TicksPerSecond);
+        var earned = EarnigsPerSecond.Value * ((double)ticks / TimeSpan.TicksPerSecond);
         player.Money.Value += earned;
         player.LifetimeMoney.Value += earned;
     }

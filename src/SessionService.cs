@@ -1,5 +1,4 @@
 using System;
-using Big;
 using UniRx;
 using UnityEngine;
 using Zenject;
@@ -44,7 +43,7 @@ public class SessionService : IInitializable
     private void StartSession(long away)
     {
         foreach (var runner in game.EconomyRunners.Values)
-            runner.myState.AccumulatedProfit.Value += runner.EarnigsPerSecond.Value * (BigDouble)((double)away / TimeSpan.TicksPerSecond);
+            runner.myState.AccumulatedProfit.Value += runner.EarnigsPerSecond.Value * ((double)away / TimeSpan.TicksPerSecond);
         sessionStart = time.NowTicks();
         player.SessionNumber.Value++;
         sessions.OnNext(default(Unit));

@@ -133,11 +133,11 @@ public class DebugManager : MonoBehaviour {
   }
 
   public void AddGlobalMultiplier() {
-    Reward rewar = new Reward();
-    rewar.Type = RewardType.multiplyGlobal;
-    rewar.Amount = 3f;
+    Reward reward = new Reward();
+    reward.Type = RewardType.multiplyGlobal;
+    reward.Amount = 3f;
 
-    rewardService.AddBoosterReward(rewar, IncomeType.DEBUG);
+    rewardService.AddBoosterReward(reward, IncomeType.DEBUG);
   }
 
   public void ResetSave () {

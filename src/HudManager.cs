@@ -134,7 +134,7 @@ public class HudManager : MonoBehaviour
         .AddTo(this);
 
         Gifting.GiftRewardGiven
-        .Subscribe(giftGiven => GiftNotificaiton(giftGiven))
+        .Subscribe(giftGiven => GiftNotification(giftGiven))
         .AddTo(this);
 
         Rewards.RewardGiven
@@ -336,7 +336,7 @@ public class HudManager : MonoBehaviour
     /// Gems and hours/days show the reward's own amount; the other types show the actual change
     /// between Before and After. Reward types not listed post no banner.
     /// </summary>
-    private void GiftNotificaiton(RewardGiven rewardGiven)
+    private void GiftNotification(RewardGiven rewardGiven)
     {
         switch ( rewardGiven.Reward.Type )
         {

@@ -253,8 +253,8 @@ public class HudManager : MonoBehaviour
     private void SlerpHeartToHUD(FlyingResource c)
     {
         SlerpParticle heartPart  = HeartPool.GetPooledComponent<SlerpParticle>();
-        Vector3 heartpsotiion = HeartParticleHitAnimator.gameObject.transform.position;
-        heartPart.SlerpParticlesToUI(c.From, heartpsotiion, c.JourneyTime, HeartParticleHitAnimator, c.AnimatorTrigger, UICamera, true);
+        Vector3 heartPosition = HeartParticleHitAnimator.gameObject.transform.position;
+        heartPart.SlerpParticlesToUI(c.From, heartPosition, c.JourneyTime, HeartParticleHitAnimator, c.AnimatorTrigger, UICamera, true);
     }
 
     /// <summary>

@@ -138,7 +138,7 @@ public class HudManager : MonoBehaviour
         .AddTo(this);
 
         Rewards.RewardGiven
-        .Subscribe(giftGiven => SpawnParticles(giftGiven))
+        .Subscribe(rewardGiven => SpawnParticles(rewardGiven))
         .AddTo(this);
     }
 

@@ -12,7 +12,7 @@ public abstract class CharacterAttributeText : MonoBehaviour
     [Inject]
     private LocalizationService localization;
 
-    private Text nameText;
+    private Text attributeText;
 
     protected abstract string attributeKeyStart();
 
@@ -21,13 +21,13 @@ public abstract class CharacterAttributeText : MonoBehaviour
     /// </summary>
     protected void Start ()
     {
-        nameText = GetComponent<Text>();
+        attributeText = GetComponent<Text>();
 
         // Text updates whenever a new character state is pushed.
         characterStates.Select(cs => cs.data.id)
             .Select(id=> attributeKeyStart() + id)
             .Select(key => localization.Text(key))
-            .SubscribeToText(nameText)
+            .SubscribeToText(attributeText)
             .AddTo(this);
     }
 }

@@ -16,7 +16,7 @@ public class DailyRewardCollectedSource : MonoBehaviour {
   private PoolManager plusTexts;
 
   [Inject]
-  private VisualRewardRunner Rewards;
+  private VisualRewardRunner visualRewards;
 
   [Inject]
   void Init () {
@@ -47,7 +47,7 @@ public class DailyRewardCollectedSource : MonoBehaviour {
     given.SlerpTransform = transform;
     given.SlerpFromHud = true;
 
-    Rewards.RewardGiven.OnNext (given);
+    visualRewards.RewardGiven.OnNext (given);
   }
 
   private string floatText (RewardGiven given) {

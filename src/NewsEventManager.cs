@@ -46,8 +46,8 @@ public class NewsBonusBuildingImage: MonoBehaviour {
         // Assumes the player has a state for the chosen building. Find returns null otherwise.
         var buildingState = Player.BuildingStates.Find(bs => bs.Building.id == buildingId);
         var level = BlueprintLvls.CurrentLevel(buildingState.Level.Value).CurrentVisualLevel();
-        var bptr = Instantiator.Instantiate(StructureUpgradeSequenceManager.IconPath(buildingState.Building, level));
-        bptr.transform.SetParent(transform, false);
+        var icon = Instantiator.Instantiate(StructureUpgradeSequenceManager.IconPath(buildingState.Building, level));
+        icon.transform.SetParent(transform, false);
     }
 }
 

@@ -43,7 +43,7 @@ public class InstaShortageManager : MonoBehaviour
         var anyShortage = gameService.EconomyRunners.Values.Select(r => r.PowerShortage.AsObservable())
                 .CombineLatest((a, b) => a ? true : b);
         anyShortage
-            .CombineLatest(uiState.MenuOpen.Select(m => m == Menu.Power), (hasRunners, isMenu) => hasRunners ? isMenu : false)
+            .CombineLatest(uiState.MenuOpen.Select(m => m == Menu.Power), (hasShortage, isMenu) => hasShortage ? isMenu : false)
             .DistinctUntilChanged()
             .SubscribeToActive(gameObject);
 

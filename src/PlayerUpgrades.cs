@@ -94,7 +94,7 @@ public class PlayerUpgrades
         // love-upgrade goal.
         IsAllowedToBuyNextLoveItem = playerData.Love
             .CombineLatest(NextLoveItem, (m, item) => m >= item.price)
-            .CombineLatest(playerData.TutorialStep, (isOn, step) => isOn && step >= tutorialStep)
+            .CombineLatest(playerData.TutorialStep, (canAfford, step) => canAfford && step >= tutorialStep)
             .DistinctUntilChanged();
 
         LovePercentageBonusFromCoinUpgrades = playerData.CoinUpgrades

@@ -22,11 +22,11 @@ public class DailyRewardCollectTrigger : MonoBehaviour {
     itsToday
       .Where (m => m)
       .SelectMany (rewards.RewardsGiven.TakeUntil (itsToday.Where (d => !d)))
-      .Subscribe (Slerp)
+      .Subscribe (PlayCollected)
       .AddTo (this);
   }
 
-  public void Slerp (RewardGiven given) {
+  public void PlayCollected (RewardGiven given) {
     GetComponent<Animator>().SetTrigger ("DailyrewardCollected");
   }
 }

@@ -1,4 +1,3 @@
-using Big;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
@@ -134,7 +133,7 @@ public class NewSuitCaseOpeningManager : MonoBehaviour {
     /// The counters snap to the player's real totals, dropping any roll still in flight.
     /// </summary>
     private void EndRollingCurrencies() {
-        VisualGemText.SetValue((BigDouble)player.Gems.Value);
+        VisualGemText.SetValue(player.Gems.Value);
         VisualCoinText.SetValue(player.Money.Value);
     }
 
@@ -226,7 +225,7 @@ public class NewSuitCaseOpeningManager : MonoBehaviour {
         var coins = rewards.Select(r => r).Where(r => r.Reward.Type == RewardType.multiplyCoins || r.Reward.Type == RewardType.multiplyCoinRate).FirstOrDefault();
         var gems = rewards.Select(r => r).Where(r => r.Reward.Type == RewardType.addToGems).FirstOrDefault();
         var love = rewards.Select(r => r).Where(r => r.Reward.Type == RewardType.multiplyLove).FirstOrDefault();
-        VisualGemText.SetValue(gems != null ? gems.Before : (BigDouble)player.Gems.Value);
+        VisualGemText.SetValue(gems != null ? gems.Before : player.Gems.Value);
         VisualCoinText.SetValue(coins != null ? coins.Before : player.Money.Value);
         m_visualTextsSet = true;
     }

@@ -54,7 +54,7 @@ public class DailyRewardCollectedSource : MonoBehaviour {
     // Booster rewards show their configured integer amount; others show the actual gained
     // difference, After minus Before, passed through RoundSmall(200).
     var amount = given.Reward.isBoosterReward ()
-      ? (BigDouble) given.Reward.IntAmount ()
+      ? given.Reward.IntAmount ()
       : (given.After - given.Before).RoundSmall (200);
     return "+" + DailyRewardAmountText.RewardAmountText(amount, given.Reward);
   }

@@ -93,7 +93,7 @@ public class InstaShortageManager : MonoBehaviour
         return runner.myState.PowerLevel
             .CombineLatest(runner.PowerRequirement, (powerLevel, requirement) => requirement - Math.Max(powerLevel, 1))
             .Select(neededUpgrades => geometricSequence(runner.Economy.Value.powerCostMultiplier, neededUpgrades) * runner.CurrentPowerPrice.Value)
-            .CombineLatest(runner.myState.Automated.Select(a => a ? Observable.Return((BigDouble)0L) : runner.PowerUnlockPrice).Switch(), (a, b) => a + b);
+            .CombineLatest(runner.myState.Automated.Select(a => a ? Observable.Return(BigDouble.ZERO) : runner.PowerUnlockPrice).Switch(), (a, b) => a + b);
     }
 
     BigDouble geometricSequence(float multiplier, long n)

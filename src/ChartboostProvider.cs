@@ -57,8 +57,7 @@ public class ChartboostProvider : AdProvider
                 listener = (CBLocation location) => {
                     Time.timeScale = 1;
                     AudioListener.pause = false;
-                    var showResult = AdService.V2PShowResult.Finished;
-                    subscriber.OnNext(showResult);
+                    subscriber.OnNext(AdService.V2PShowResult.Finished);
                     subscriber.OnCompleted();
                     if (listener != null)
                         Chartboost.didCloseInterstitial -= listener;

@@ -41,8 +41,7 @@ public class DailyRewardCollectedSource : MonoBehaviour {
   public void Slerp (RewardGiven given) {
     FloatingText floating = plusTexts.GetPooledComponent<FloatingText>();
 
-    Vector3 pos = transform.position;
-    floating.transform.position = pos;
+    floating.transform.position = transform.position;
     floating.FloatText (floatText (given));
     given.SlerpTransform = transform;
     given.SlerpFromHud = true;

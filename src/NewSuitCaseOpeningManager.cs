@@ -209,8 +209,7 @@ public class NewSuitCaseOpeningManager : MonoBehaviour {
     private string buildingTitleKey(RewardGiven suitcase) {
         if (suitcase.Reward.isBuildingReward()) {
             var buildingState = ((BuildingRewardedSuitcase)suitcase).BuildingState;
-            var titleKey = "businessName." + buildingState.Building.id;
-            return titleKey;
+            return "businessName." + buildingState.Building.id;
         } else {
             throw new System.SystemException("Unknown Reward: " + suitcase.Reward.Type);
         }

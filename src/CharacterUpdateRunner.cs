@@ -67,10 +67,9 @@ public class CharacterUpdateRunner
                 0)
         ).Switch();
 
-        var charactersUnlocked = prestigeRunner.UnlockedCharacters;
         // Looks up the unlock cost at index max(0, unlocked-1), so 0 or 1 unlocked characters both
         // use index 0.
-        var smallestFifthCharacterPrice = charactersUnlocked
+        var smallestFifthCharacterPrice = prestigeRunner.UnlockedCharacters
             .Select(count => Math.Max(0, count - 1))
             .Select(count => economies.CharacterUnlockCosts[count]);
 

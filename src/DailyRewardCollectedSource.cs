@@ -16,7 +16,7 @@ public class DailyRewardCollectedSource : MonoBehaviour {
   private PoolManager plusTexts;
 
   [Inject]
-  private VisualRewardRunner Rewards;
+  private VisualRewardRunner visualRewards;
 
   [Inject]
   void Init () {
@@ -41,20 +41,19 @@ public class DailyRewardCollectedSource : MonoBehaviour {
   public void Slerp (RewardGiven given) {
     FloatingText floating = plusTexts.GetPooledComponent<FloatingText>();
 
-    Vector3 pos = transform.position;
-    floating.transform.position = pos;
+    floating.transform.position = transform.position;
     floating.FloatText (floatText (given));
     given.SlerpTransform = transform;
     given.SlerpFromHud = true;
 
-    Rewards.RewardGiven.OnNext (given);
+    visualRewards.RewardGiven.OnNext (given);
   }
 
   private string floatText (RewardGiven given) {
     // Booster rewards show their configured integer amount; others show the actual gained
     // difference, After minus Before, passed through RoundSmall(200).
     var amount = given.Reward.isBoosterReward ()
-      ? (BigDouble) given.Reward.IntAmount ()
+      ? given.Reward.IntAmount ()
       : (given.After - given.Before).RoundSmall (200);
     return "+" + DailyRewardAmountText.RewardAmountText(amount, given.Reward);
   }

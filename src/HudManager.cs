@@ -134,11 +134,11 @@ public class HudManager : MonoBehaviour
         .AddTo(this);
 
         Gifting.GiftRewardGiven
-        .Subscribe(giftGiven => GiftNotificaiton(giftGiven))
+        .Subscribe(giftGiven => GiftNotification(giftGiven))
         .AddTo(this);
 
         Rewards.RewardGiven
-        .Subscribe(giftGiven => SpawnParticles(giftGiven))
+        .Subscribe(rewardGiven => SpawnParticles(rewardGiven))
         .AddTo(this);
     }
 
@@ -253,8 +253,8 @@ public class HudManager : MonoBehaviour
     private void SlerpHeartToHUD(FlyingResource c)
     {
         SlerpParticle heartPart  = HeartPool.GetPooledComponent<SlerpParticle>();
-        Vector3 heartpsotiion = HeartParticleHitAnimator.gameObject.transform.position;
-        heartPart.SlerpParticlesToUI(c.From, heartpsotiion, c.JourneyTime, HeartParticleHitAnimator, c.AnimatorTrigger, UICamera, true);
+        Vector3 heartPosition = HeartParticleHitAnimator.gameObject.transform.position;
+        heartPart.SlerpParticlesToUI(c.From, heartPosition, c.JourneyTime, HeartParticleHitAnimator, c.AnimatorTrigger, UICamera, true);
     }
 
     /// <summary>
@@ -336,7 +336,7 @@ public class HudManager : MonoBehaviour
     /// Gems and hours/days show the reward's own amount; the other types show the actual change
     /// between Before and After. Reward types not listed post no banner.
     /// </summary>
-    private void GiftNotificaiton(RewardGiven rewardGiven)
+    private void GiftNotification(RewardGiven rewardGiven)
     {
         switch ( rewardGiven.Reward.Type )
         {

@@ -43,7 +43,7 @@ public class InstaShortageManager : MonoBehaviour
         var anyShortage = gameService.EconomyRunners.Values.Select(r => r.PowerShortage.AsObservable())
                 .CombineLatest((a, b) => a ? true : b);
         anyShortage
-            .CombineLatest(uiState.MenuOpen.Select(m => m == Menu.Power), (hasRunners, isMenu) => hasRunners ? isMenu : false)
+            .CombineLatest(uiState.MenuOpen.Select(m => m == Menu.Power), (hasShortage, isMenu) => hasShortage ? isMenu : false)
             .DistinctUntilChanged()
             .SubscribeToActive(gameObject);
 
@@ -93,7 +93,7 @@ public class InstaShortageManager : MonoBehaviour
         return runner.myState.PowerLevel
             .CombineLatest(runner.PowerRequirement, (powerLevel, requirement) => requirement - Math.Max(powerLevel, 1))
             .Select(neededUpgrades => geometricSequence(runner.Economy.Value.powerCostMultiplier, neededUpgrades) * runner.CurrentPowerPrice.Value)
-            .CombineLatest(runner.myState.Automated.Select(a => a ? Observable.Return((BigDouble)0L) : runner.PowerUnlockPrice).Switch(), (a, b) => a + b);
+            .CombineLatest(runner.myState.Automated.Select(a => a ? Observable.Return(BigDouble.ZERO) : runner.PowerUnlockPrice).Switch(), (a, b) => a + b);
     }
 
     BigDouble geometricSequence(float multiplier, long n)

@@ -136,6 +136,6 @@ public class PlayerUpgrades
     /// </summary>
     public Big.BigDouble PrestigeMultiplier(Big.BigDouble loveAmount, float lovePercentage)
     {
-        return 1 + (Big.BigDouble)0.01 * loveAmount * lovePercentage;
+        return 1 + 0.01 * loveAmount * lovePercentage;
     }
 }
